@@ -47,6 +47,8 @@ public class BillboardAnimation : MonoBehaviour {
 		PrepareToClimb,
 		ClimbOver,
 		Throw,
+		StandLeftRight,
+		StandLeftEnd,
 		Max
 	}
 	

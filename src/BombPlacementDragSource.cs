@@ -31,7 +31,7 @@ public class BombPlacementDragSource : MonoBehaviour {
 			isFirstUpdate = false;
 		}
 		
-		if(Globals.Instance.deployment != Globals.DeploymentMode.None) {
+		if(Globals.Instance.deployment != Globals.DeploymentType.None) {
 			if(Input.GetMouseButtonDown(0)) {
 				
 				// All four edges count as inside.

@@ -15,7 +15,7 @@ public class DefeatGUI : MonoBehaviour, IMovieListener
 
 	public void Awake()
 	{		
-		if (Globals.Instance.deployment == Globals.Deployment.Mac)
+		if (Globals.Instance.deployment == Globals.DeploymentType.Mac)
 		{
 	        movieController.SetListener(this);
 		}
@@ -51,7 +51,7 @@ public class DefeatGUI : MonoBehaviour, IMovieListener
 		if (!hasPlayedVideo)
 		{
 	        Handheld.PlayFullScreenMovie("YouLose.3gp", Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.AspectFit);
-			if (Globals.Instance.deployment != Globals.Deployment.Mac)
+			if (Globals.Instance.deployment != Globals.DeploymentType.Mac)
 			{
 				hasPlayedVideo = true;
 				showResultsFrame = Time.frameCount + 60;

@@ -11,7 +11,7 @@ public class DeleteDragTarget : MonoBehaviour
 	
     public void Update()
     {
-		if (Globals.Instance.deployment != Globals.Deployment.Mac && Input.GetMouseButton(0))
+		if (Globals.Instance.deployment != Globals.DeploymentType.Mac && Input.GetMouseButton(0))
 		{
 			float x = Input.mousePosition.x;
 			if (x >= rect.xMin)

@@ -28,8 +28,11 @@ public class Globals : MonoBehaviour {
 		
 	public enum DeploymentType
 	{
+		None,
 		DesktopDeployment,
-		MobileDeployment
+		MobileDeployment,
+		Mac,
+		AmazonKindle
 	}
 	
 	public enum GameMode
@@ -466,6 +469,7 @@ public class Globals : MonoBehaviour {
 	}
 	
 	public void DeleteSavedGame() {
+		PlayerPrefs.DeleteKey("SavedVersion");
 	}
 	
 	public void SaveGame()

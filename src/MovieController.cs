@@ -14,7 +14,7 @@ public class MovieController : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        if (Globals.Instance.deployment != Globals.Deployment.AmazonKindle)
+        if (Globals.Instance.deployment != Globals.DeploymentType.AmazonKindle)
         {
             Destroy(gameObject);
         }

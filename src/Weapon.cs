@@ -9,7 +9,7 @@ public class Weapon : MonoBehaviour
 {
 	public enum WeaponCategory
 	{
-		Handgun,Rifle,SMG,Shotgun,None
+		Handgun,Rifle,SMG,Shotgun,None,Fists
 	}
 	
 	public WeaponCategory category;

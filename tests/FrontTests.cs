@@ -1,0 +1,75 @@
+/*
+ * Jobs 1, 2 and 4 through the real start: the splash into the New/Resume screen, a new game at
+ * each difficulty, and arming the survivors on the Equip screen.
+ */
+using System.Linq;
+using Xunit;
+
+public class FrontTests
+{
+    [Fact]
+    public void SplashFadesIntoTheDifficultyButtonsWhenNothingIsSaved()
+    {
+        using (Play play = new Play())
+        {
+            Assert.Contains("GUITexture Splash", play.Do("look"));
+            string printed = play.Do("wait 12", "look");
+            Assert.Contains("Scenes: Globals | Mode: NewOrLoad", printed);
+            Assert.Contains("Button \"Easy\"", printed);
+            Assert.Contains("Button \"Medium\"", printed);
+            Assert.Contains("Button \"Hard\"", printed);
+            Assert.DoesNotContain("Resume game", printed);
+            Assert.DoesNotContain("New game", printed);
+        }
+    }
+
+    [Theory]
+    [InlineData("Easy", 0.7f)]
+    [InlineData("Medium", 1f)]
+    [InlineData("Hard", 1.5f)]
+    public void DifficultyLeadsToEquip(string button, float difficulty)
+    {
+        using (Play play = new Play())
+        {
+            string printed = play.Do("wait 12", "tap " + button, "wait 3", "look");
+            Assert.Contains("Scene: Equip", printed);
+            Assert.Contains("Scenes: Equip | Mode: Equip", printed);
+            Assert.Equal(difficulty, Globals.Instance.Difficulty);
+        }
+    }
+
+    [Fact]
+    public void ArmingSurvivorsMovesWeaponsAndMojoAndDoneLeadsToChooseLocation()
+    {
+        using (Play play = new Play())
+        {
+            play.Do("wait 12");
+            foreach (Weapon item in Globals.Instance.Weapons)
+            {
+                if (item.weaponName == "A Generic Cola")
+                {
+                    item.NumInInventory = 2;
+                }
+            }
+            string before = play.Do("tap Easy", "wait 3", "look");
+            Assert.Contains("GUIText TokenWeapon \".22 Pistol\"", before);
+            Assert.Contains("GUITexture Item2Panel", before);
+            Assert.Contains("GUIText Item2QtyText \"X 2\"", before);
+            Assert.DoesNotContain("GUITexture Item3Panel", before);
+
+            string after = play.Do("drag Item1Panel Token", "drag Item2Panel Zed", "wait 1", "look");
+            Assert.Contains("GUIText TokenWeapon \"9mm Glock 17\"", after);
+            Assert.Contains("GUIText ZedWeapon \".22 Pistol\"", after);
+            Assert.DoesNotContain("GUITexture Item2Panel", after);
+            Assert.DoesNotContain("Item2QtyText", after);
+            Assert.NotEqual(Line(before, "GUITexture Survivor4MojoLevel"), Line(after, "GUITexture Survivor4MojoLevel"));
+
+            Assert.Contains("Mode: PickLocation", play.Do("tap 901,713", "wait 2", "look"));
+        }
+    }
+
+    static string Line(string printed, string start)
+    {
+        return printed.Split('\n').Last(line => line.StartsWith(start));
+    }
+}
