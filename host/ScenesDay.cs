@@ -34,6 +34,7 @@ internal static partial class Scenes
         PickLocationGUI picker = map.AddComponent<PickLocationGUI>();
         picker.frenchMapImage = Art.Texture("MapFrench", 1024, 576);
         picker.headerText = Art.GuiText("HeaderText", new Vector3(0.5f, 0.95f, 0), DayText(Localization.ResourceKey.PickLocation));
+        picker.headerText.enabled = false;
 
         for (int i = 0; i < DayLocations.Length; i++)
         {

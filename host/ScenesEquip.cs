@@ -69,7 +69,6 @@ internal static partial class Scenes
         help.gameObject.AddComponent<HelpButton>();
     }
 
-    /// <summary>A survivor billboard at a viewport spot, with an idle animation for each weapon category and its labels below.</summary>
     static GameObject EquipSurvivor(string name, Camera camera, Vector2 spot)
     {
         Vector3 at = camera.ScreenToWorldPoint(new Vector3(Screen.width * spot.x, Screen.height * spot.y, camera.nearClipPlane));

@@ -67,7 +67,6 @@ internal static partial class Scenes
         globals.version = "1.0";
     }
 
-    /// <summary>The New/Resume screen: its GUI, the background, the wandering camera and the glow.</summary>
     static void BuildNewOrLoad()
     {
         Art.MainCamera(new Vector3(0, 0, -10), Vector3.zero).gameObject.AddComponent<CameraWander>();

@@ -8,9 +8,8 @@
  * at most, and at once when a zombie generator registers). A cell is read by the vertical line
  * through its centre, as a ray cast straight down would: no ground or a void collider (layer 13)
  * on it closes the cell; an obstacle's node collider (layer 9) leaves it open at a high cost and
- * marks it isObstacle. DirtyNodes reads
- * the void and obstacles again, and once more on the next frame to drop colliders destroyed at the
- * end of this one.
+ * marks it isObstacle. DirtyNodes reads the void and obstacles again, and once more on the next
+ * frame to drop colliders destroyed at the end of this one.
  *
  * CalcPath searches 8 neighbours with Euclidean steps; a diagonal step may not cut the corner of a
  * closed or obstacle cell. For a walker an obstacle costs more than any path around it, so it goes
@@ -39,7 +38,6 @@ public class Pathfinder : MonoBehaviour
 	private int groundCheckedFrame = -1;
 	private bool isRecheckPending = false;
 	private int searchId = 0;
-	private ArrayList zombieGenerators = new ArrayList();
 
 	public float nodeSizeSquared
 	{
@@ -60,10 +58,6 @@ public class Pathfinder : MonoBehaviour
 
 	public void RegisterZombieGenerator(ZombieGenerator generator)
 	{
-		if (!zombieGenerators.Contains(generator))
-		{
-			zombieGenerators.Add(generator);
-		}
 		// Generators live in the location's scene: its ground is there by now.
 		groundCheckedFrame = -1;
 		EnsureGrid();

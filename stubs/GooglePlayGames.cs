@@ -12,7 +12,7 @@ namespace GooglePlayGames
     {
         private static PlayGamesPlatform instance;
 
-        private readonly PlayGamesLocalUser user = new PlayGamesLocalUser();
+        private readonly LocalPlayer user = new LocalPlayer();
         private readonly Dictionary<string, List<long>> boards = new Dictionary<string, List<long>>();
 
         public static bool DebugLogEnabled { get; set; }
@@ -75,7 +75,7 @@ namespace GooglePlayGames
         }
     }
 
-    internal class PlayGamesLocalUser : ILocalUser
+    internal class LocalPlayer : ILocalUser
     {
         public bool authenticated { get; private set; }
         public string userName => "Local Player";

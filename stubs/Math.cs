@@ -87,10 +87,13 @@ namespace UnityEngine
             get => index == 0 ? x : index == 1 ? y : index == 2 ? z : throw new IndexOutOfRangeException();
             set
             {
-                if (index == 0) x = value;
-                else if (index == 1) y = value;
-                else if (index == 2) z = value;
-                else throw new IndexOutOfRangeException();
+                switch (index)
+                {
+                    case 0: x = value; break;
+                    case 1: y = value; break;
+                    case 2: z = value; break;
+                    default: throw new IndexOutOfRangeException();
+                }
             }
         }
 
@@ -164,7 +167,10 @@ namespace UnityEngine
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             Vector3 n = axis.normalized;
-            if (n.sqrMagnitude == 0f) return identity;
+            if (n.sqrMagnitude == 0f)
+            {
+                return identity;
+            }
             double half = angle * Mathf.Deg2Rad * 0.5;
             float s = (float)Math.Sin(half);
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
@@ -183,7 +189,10 @@ namespace UnityEngine
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 f = forward.normalized;
-            if (f.sqrMagnitude == 0f) return identity;
+            if (f.sqrMagnitude == 0f)
+            {
+                return identity;
+            }
             Vector3 r = Vector3.Cross(upwards, f);
             if (r.sqrMagnitude < 1e-10f)
             {
@@ -268,15 +277,24 @@ namespace UnityEngine
         private static float WrapDegrees(float d)
         {
             d %= 360f;
-            if (d < 0f) d += 360f;
-            if (d >= 360f) d -= 360f;
+            if (d < 0f)
+            {
+                d += 360f;
+            }
+            if (d >= 360f)
+            {
+                d -= 360f;
+            }
             return d + 0f; // no negative zero
         }
 
         public static Quaternion Inverse(Quaternion q)
         {
             float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
-            if (n < 1e-20f) return identity;
+            if (n < 1e-20f)
+            {
+                return identity;
+            }
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
@@ -555,15 +573,30 @@ namespace UnityEngine
             {
                 if (Math.Abs(d[i]) < 1e-12f)
                 {
-                    if (o[i] < lo[i] || o[i] > hi[i]) return false;
+                    if (o[i] < lo[i] || o[i] > hi[i])
+                    {
+                        return false;
+                    }
                     continue;
                 }
                 float t1 = (lo[i] - o[i]) / d[i];
                 float t2 = (hi[i] - o[i]) / d[i];
-                if (t1 > t2) (t1, t2) = (t2, t1);
-                if (t1 > tNear) tNear = t1;
-                if (t2 < tFar) tFar = t2;
-                if (tNear > tFar || tFar < 0f) return false;
+                if (t1 > t2)
+                {
+                    (t1, t2) = (t2, t1);
+                }
+                if (t1 > tNear)
+                {
+                    tNear = t1;
+                }
+                if (t2 < tFar)
+                {
+                    tFar = t2;
+                }
+                if (tNear > tFar || tFar < 0f)
+                {
+                    return false;
+                }
             }
             distance = Math.Max(tNear, 0f);
             return true;

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +10,7 @@ public class PathfinderTests
 
 	public PathfinderTests()
 	{
-		Engine.Reset(1024, 768, Path.Combine(Path.GetTempPath(), "pathfinder-tests"), 1);
+		Engine.Reset(1024, 768, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pathfinder-tests"), 1);
 		Box("Ground", DefenseModeGlobals.LayerGround, new Vector3(10f, -0.5f, 5f), new Vector3(20f, 1f, 10f));
 		pathfinder = new GameObject("Pathfinder").AddComponent<Pathfinder>();
 	}
