@@ -52,8 +52,8 @@ internal static partial class Prefabs
         NodeCollider.layer = DefenseModeGlobals.LayerObstacle;
         NodeCollider.AddComponent<NodeCollider>();
         BoxCollider box = NodeCollider.AddComponent<BoxCollider>();
-        box.center = new Vector3(0, 0.2f, 0);
-        box.size = new Vector3(0.9f, 2f, 0.9f);
+        box.center = new Vector3(0, -0.15f, 0);
+        box.size = new Vector3(0.9f, 1.3f, 0.9f);
 
         Bomb = Piece("Bomb", DefenseModeGlobals.LayerBomb);
         Bomb bomb = Bomb.AddComponent<Bomb>();

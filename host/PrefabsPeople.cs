@@ -36,7 +36,7 @@ internal static partial class Prefabs
             Human human = survivor.AddComponent<Human>();
             human.survivorName = name;
             human.hitPoints = 100;
-            human.shotOriginHeight = 1f;
+            human.shotOriginHeight = 1.2f;
             human.shotAccuracy = 0.1f;
             human.reloadSkillCoefficient = 1f;
             human.obstacleImpactParticlePrefab = Particle("BulletImpact", 0.5f);
@@ -63,7 +63,7 @@ internal static partial class Prefabs
             biped.maxSpeed = speed;
             Zombie zombie = o.AddComponent<Zombie>();
             zombie.hitPoints = hitPoints;
-            zombie.targetHeight = 1f;
+            zombie.targetHeight = 1.2f;
             zombie.elevation = 0.8f;
             zombie.maulFrequency = 1f;
             zombie.maulDamage = maulDamage;

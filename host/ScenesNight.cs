@@ -54,6 +54,8 @@ internal static partial class Scenes
 
         GameObject night = Art.Object("Night", Vector3.zero);
         night.AddComponent<Pathfinder>().nodeSize = 1f;
+        // PrepareStandModeGUI starts first: DefenseModeGlobals.Start needs its hints (resumed
+        // sandbags) and should keep the camera position that the wide layout gives.
         PrepareStandModeGUI prepare = night.AddComponent<PrepareStandModeGUI>();
         DefenseModeGlobals defence = night.AddComponent<DefenseModeGlobals>();
 
@@ -63,7 +65,8 @@ internal static partial class Scenes
         NightTexture("Hints", new Vector3(0.3f, 0.3f), new Rect(0, 0, 320, 160), null);
         Art.GuiText("ScoreText", new Vector3(0.72f, 0.94f), "0");
 
-        NightTexture("SandbagsPlacementDragSource", new Vector3(0.06f, 0.92f), new Rect(-24, -24, 48, 48), null, "PrepareMode");
+        NightTexture("SandbagsPlacementDragSource", new Vector3(0.06f, 0.92f), new Rect(-24, -24, 48, 48), null, "PrepareMode")
+            .AddComponent<SandbagsPlacementDragSource>();
         prepare.numSandbagsText = NightText("NumSandbagsText", new Vector3(0.11f, 0.93f), null, "PrepareMode");
         NightTexture("SpongecakePlacementDragSource", new Vector3(0.2f, 0.92f), new Rect(-24, -24, 48, 48), null, "PrepareMode")
             .AddComponent<SpongecakePlacementDragSource>().spongecakeToInstantiate = Prefabs.Spongecake;
@@ -74,6 +77,7 @@ internal static partial class Scenes
             .AddComponent<BombPlacementDragSource>().bombToInstantiate = Prefabs.Bomb;
         prepare.numBombsText = NightText("NumBombsText", new Vector3(0.39f, 0.93f), bombGui, "PrepareMode");
         defence.molotovButton = NightTexture("BurnButton", new Vector3(0.48f, 0.92f), new Rect(-24, -24, 48, 48), bombGui);
+        defence.molotovButton.AddComponent<BurnButton>();
         defence.numMolotovsText = NightText("NumMolotovsText", new Vector3(0.53f, 0.93f), null);
         defence.helpButton = NightTexture("HelpButton", new Vector3(0.62f, 0.92f), new Rect(-20, -16, 40, 32), bombGui, "PrepareMode");
         defence.helpButton.AddComponent<HelpButton>();

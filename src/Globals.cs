@@ -650,7 +650,7 @@ public class Globals : MonoBehaviour {
 		if(SavedGameExists)
 		{
 			savedCursorPos = 0;
-			scoreManager.Score = ReadInt32();
+			int score = ReadInt32();
 			loadedGameMode = ReadInt32();
 			selectedEnvironmentName = ReadString();
 			nightsSurvived = ReadInt32();
@@ -848,6 +848,7 @@ public class Globals : MonoBehaviour {
 			{
 				CurrentGameMode = GameMode.Victory;
 			}
+			scoreManager.Score = score;
 		}
 		else 
 		{

@@ -22,7 +22,7 @@ public class NightTests
             Assert.Contains("GUIText ScoreText", printed);
             Assert.DoesNotContain("SandbagsPlacementDragSource", printed);
 
-            printed = play.Do("wait 150", "look");
+            printed = play.Do("wait 60", "look");
             Assert.Contains("Scenes: Survived | Mode: Victory", printed);
         }
     }
