@@ -1,0 +1,98 @@
+/*
+ * Jobs 6, 7 and 11 through the real start: preparing the defences, defending with a bomb and a
+ * molotov, and a defeat that drops the saved game.
+ */
+using System.IO;
+using System.Linq;
+using Xunit;
+
+public class DefenceTests
+{
+    static string ToGym(Play play)
+    {
+        play.NewGame();
+        return play.Do("tap 901,713", "wait 2", "tap Gym", "wait 2", "look");
+    }
+
+    static string Line(string printed, string start)
+    {
+        return printed.Split('\n').Last(line => line.StartsWith(start));
+    }
+
+    [Fact]
+    public void PreparePlacesMovesAndDeletesDefencesWarnsOfABlockedPathAndDoneSaves()
+    {
+        using (Play play = new Play())
+        {
+            ToGym(play);
+            string placed = play.Do("drag SandbagsPlacementDragSource w:18.5,6.5", "drag SandbagsPlacementDragSource \"CandiHD(Clone)\"",
+                "drag BombPlacementDragSource w:24.5,6.5", "drag SpongecakePlacementDragSource w:20.5,9.5", "look");
+            Assert.Contains("GUIText NumSandbagsText \"X 7\"", placed);
+            Assert.Contains("GUIText NumBombsText \"\"", placed);
+            Assert.Contains("GUIText NumSpongecakesText \"\"", placed);
+            Assert.Contains("Object Bomb(Clone)", placed);
+            Assert.Contains("Object Spongecake(Clone)", placed);
+
+            string moved = play.Do("drag w:18.5,6.5 w:18.5,2.5", "look");
+            Assert.NotEqual(Line(placed, "Object Sandbags(Clone)"), Line(moved, "Object Sandbags(Clone)"));
+            string deleted = play.Do("drag w:18.5,2.5 942,92", "look");
+            Assert.Contains("GUIText NumSandbagsText \"X 8\"", deleted);
+            Assert.DoesNotContain("Sandbags(Clone)", deleted);
+
+            string blocked = play.Do("drag \"TokenHD(Clone)\" w:6.5,-1.5", "drag SandbagsPlacementDragSource w:8.5,-1.5",
+                "drag SandbagsPlacementDragSource w:8.5,-0.5", "drag SandbagsPlacementDragSource w:8.5,0.5",
+                "drag SandbagsPlacementDragSource w:7.5,0.5", "drag SandbagsPlacementDragSource w:6.5,0.5", "tap HelpButton", "look");
+            Assert.Contains("Label \"You have blocked the path", blocked);
+
+            string prefs = Path.Combine(play.SaveFolder, "PlayerPrefs.txt");
+            Assert.False(File.Exists(prefs) && File.ReadAllText(prefs).Contains("SavedVersion"));
+            Assert.Contains("Mode: Defend", play.Do("tap 500,300", "tap Done", "wait 1", "look"));
+            Assert.Contains("SavedVersion", File.ReadAllText(prefs));
+        }
+    }
+
+    [Fact]
+    public void DefendingWithABombAndAMolotovKillsZombiesAndCountsTheScore()
+    {
+        using (Play play = new Play())
+        {
+            ToGym(play);
+            string printed = play.Do("drag BombPlacementDragSource w:24.5,6.5", "tap Done", "wait 6", "look");
+            Assert.Contains("GUIText ScoreText \"Score: ", printed);
+            Assert.Contains("GUIText NumMolotovsText \"x 2\"", printed);
+            Assert.Contains("Object Zombie(Clone)", printed);
+
+            printed = play.Do("tap w:24.5,6.5", "wait 1", "look");
+            Assert.Contains("Object Explosion(Clone)", printed);
+            Assert.DoesNotContain("Object Bomb(Clone)", printed);
+
+            string zombie = Line(printed, "Object Zombie(Clone)").Split(' ').Last();
+            string before = Line(printed, "GUIText ScoreText");
+            printed = play.Do("tap BurnButton", "look");
+            Assert.DoesNotContain("BurnButton", printed);
+            printed = play.Do("tap " + zombie, "wait 7", "look");
+            Assert.Contains("Object MolotovFire(Clone)", printed);
+            Assert.Contains("GUIText NumMolotovsText \"x 1\"", printed);
+            Assert.NotEqual(before, Line(printed, "GUIText ScoreText"));
+
+            Assert.Contains("Scenes: Survived | Mode: Victory", play.Do("wait 60", "look"));
+        }
+    }
+
+    [Fact]
+    public void ABombAmongTheSurvivorsLosesTheGameAndDropsTheSave()
+    {
+        using (Play play = new Play())
+        {
+            ToGym(play);
+            string printed = play.Do("drag BombPlacementDragSource w:14.5,7", "tap Done", "wait 1", "tap w:14.5,7", "wait 4", "look");
+            Assert.Contains("Scenes: DefeatMobilePlatforms | Mode: Defeat", printed);
+            Assert.Contains("GUIText NightsText \"Nights survived: 0\"", printed);
+
+            printed = play.Do("tap Play again", "wait 2", "look");
+            Assert.Contains("Mode: NewOrLoad", printed);
+            Assert.Contains("Button \"Easy\"", printed);
+            Assert.DoesNotContain("Resume game", printed);
+        }
+    }
+}
