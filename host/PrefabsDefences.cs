@@ -34,7 +34,6 @@ internal static partial class Prefabs
 
         Sandbags = Piece("Sandbags", 0);
         Obstacle obstacle = Sandbags.AddComponent<Obstacle>();
-        obstacle.hitPoints = 100;
         obstacle.crossTex = Art.Texture("SandbagsCross");
         obstacle.northeastCornerTex = Art.Texture("SandbagsNortheastCorner");
         obstacle.northeastTex = Art.Texture("SandbagsNortheast");

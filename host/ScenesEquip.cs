@@ -21,7 +21,6 @@ internal static partial class Scenes
         Art.Source(camera.gameObject);
 
         GUITexture back = Art.GuiTexture("BackImage", Vector3.zero, new Rect(0, 0, width, height), Art.Texture("EquipBackground", 480, 320));
-        back.transform.localScale = Vector3.zero;
         back.gameObject.AddComponent<BackImageSizer>();
 
         ArmSurvivorsGUI gui = new GameObject("ArmSurvivorsGUI").AddComponent<ArmSurvivorsGUI>();
@@ -37,7 +36,6 @@ internal static partial class Scenes
         {
             GUITexture panel = Art.GuiTexture("Item" + (i + 1) + "Panel", new Vector3(95 / 480f, rows[i] / 320f, 1),
                 new Rect(-size / 2, -size / 2, size, size), Art.Texture("EmptyPanel", 128, 128));
-            panel.transform.localScale = Vector3.zero;
             panel.gameObject.AddComponent<ItemPanel>().visualIndex = i;
             gui.listItemGUITextures[i] = panel;
             quantities[i] = Art.GuiText("Item" + (i + 1) + "QtyText", new Vector3(140 / 480f, (rows[i] - 28) / 320f, 2));
@@ -55,8 +53,8 @@ internal static partial class Scenes
             gui.armableSurvivorObjects[i] = EquipSurvivor(names[i], camera, spot);
             string bar = "Survivor" + (i + 1);
             Vector3 barAt = new Vector3(spot.x - 0.1f, spot.y - 0.08f, 1);
-            Art.GuiTexture(bar + "MojoBkg", barAt, new Rect(0, 0, 10, 74)).transform.localScale = Vector3.zero;
-            Art.GuiTexture(bar + "MojoLevel", barAt, new Rect(1, 0, 8, 37)).transform.localScale = Vector3.zero;
+            Art.GuiTexture(bar + "MojoBkg", barAt, new Rect(0, 0, 10, 74));
+            Art.GuiTexture(bar + "MojoLevel", barAt, new Rect(1, 0, 8, 37));
             Art.GuiText(bar + "Accuracy", new Vector3(spot.x - 0.1f, spot.y + 0.06f, 2), "Mojo");
         }
         gui.token = gui.armableSurvivorObjects[0];
@@ -64,9 +62,7 @@ internal static partial class Scenes
         gui.oma = gui.armableSurvivorObjects[2];
         gui.zed = gui.armableSurvivorObjects[3];
 
-        GUITexture help = Art.GuiTexture("HelpButton", new Vector3(0.5f, 0.92f, 2), new Rect(-24, -24, 48, 48));
-        help.transform.localScale = Vector3.zero;
-        help.gameObject.AddComponent<HelpButton>();
+        Art.GuiTexture("HelpButton", new Vector3(0.5f, 0.92f, 2), new Rect(-24, -24, 48, 48)).gameObject.AddComponent<HelpButton>();
     }
 
     static GameObject EquipSurvivor(string name, Camera camera, Vector2 spot)

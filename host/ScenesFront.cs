@@ -28,7 +28,6 @@ internal static partial class Scenes
     {
         Art.MainCamera(new Vector3(0, 0, -10), Vector3.zero);
         GUITexture splash = Art.GuiTexture("Splash", new Vector3(0.5f, 0.5f, 0), new Rect(0, 0, 0, 0), Art.Texture("Splash", 1024, 768));
-        splash.transform.localScale = Vector3.zero;
         splash.gameObject.AddComponent<WidthFiller>().controlScene = true;
     }
 

@@ -131,7 +131,6 @@ internal static partial class Scenes
     static GameObject NightTexture(string name, Vector3 position, Rect inset, Transform parent, string tag = null)
     {
         GameObject o = Art.GuiTexture(name, position, inset, null, parent).gameObject;
-        o.transform.localScale = Vector3.zero;
         o.tag = tag ?? o.tag;
         return o;
     }

@@ -6,11 +6,10 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
+        internal float fieldOfView = 60f;
         public bool orthographic;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         // The enabled camera on an active object tagged "MainCamera", or null.
         public static Camera main
@@ -33,7 +32,7 @@ namespace UnityEngine
             }
         }
 
-        public float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
+        internal float aspect => Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 
         // Half the height and half the width of the view at a distance along the forward axis.
         private void HalfExtents(float distance, out float halfWidth, out float halfHeight)
@@ -42,7 +41,7 @@ namespace UnityEngine
             halfWidth = halfHeight * aspect;
         }
 
-        public Vector3 WorldToViewportPoint(Vector3 position)
+        internal Vector3 WorldToViewportPoint(Vector3 position)
         {
             Quaternion rot = transform.rotation;
             Vector3 d = position - transform.position;
@@ -74,11 +73,6 @@ namespace UnityEngine
         public Vector3 ScreenToViewportPoint(Vector3 position)
         {
             return new Vector3(position.x / Math.Max(1, Screen.width), position.y / Math.Max(1, Screen.height), position.z);
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
         }
 
         // A ray from the near plane through the viewport point (parallel to forward when orthographic).

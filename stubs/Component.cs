@@ -15,12 +15,6 @@ namespace UnityEngine
 
         public Transform transform => go.transform;
 
-        public string tag
-        {
-            get => go.tag;
-            set => go.tag = value;
-        }
-
         public override string name
         {
             get => go.name;
@@ -33,11 +27,7 @@ namespace UnityEngine
 
         public Component[] GetComponents(Type type) => go.GetComponents(type);
 
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-
         public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
-
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
     }
 
     public class Behaviour : Component
@@ -93,19 +83,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        internal Type m_Type0;
 
         public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) =>
-            m_Type1 = requiredComponent2;
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-            : this(requiredComponent, requiredComponent2) => m_Type2 = requiredComponent3;
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
+    internal sealed class SerializeField : Attribute
     {
     }
 }

@@ -87,7 +87,7 @@ namespace UnityEngine
 
         internal static Object LoadResource(string path) => resources.TryGetValue(path, out Object o) && o ? o : null;
 
-        public static void Build(Action action)
+        internal static void Build(Action action)
         {
             depth++;
             try
@@ -255,12 +255,9 @@ namespace UnityEngine
             {
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 {
-                    foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (rc.m_Type0 != null && g.GetComponent(rc.m_Type0) == null)
                     {
-                        if (req != null && g.GetComponent(req) == null)
-                        {
-                            AddComponent(g, req, true);
-                        }
+                        AddComponent(g, rc.m_Type0, true);
                     }
                 }
             }

@@ -1,28 +1,15 @@
 // A stand-in for the game engine's API: Transform, holding local position, rotation and scale
 // relative to its parent, so that children follow their parent.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 lp = Vector3.zero, ls = Vector3.one;
         internal Quaternion lr = Quaternion.identity;
         internal Transform p;
         internal readonly List<Transform> kids = new List<Transform>();
-
-        public Vector3 localPosition
-        {
-            get => lp;
-            set => lp = value;
-        }
-
-        public Quaternion localRotation
-        {
-            get => lr;
-            set => lr = value;
-        }
 
         public Vector3 localScale
         {
@@ -42,27 +29,13 @@ namespace UnityEngine
             set => lr = p == null ? value : Inverse(p.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value.x, value.y, value.z);
-        }
-
-        public Vector3 lossyScale => p == null ? ls : Mul(p.lossyScale, ls);
+        internal Vector3 lossyScale => p == null ? ls : Mul(p.lossyScale, ls);
 
         public Vector3 forward => rotation * new Vector3(0, 0, 1);
 
         public Vector3 up => rotation * new Vector3(0, 1, 0);
 
-        public Vector3 right => rotation * new Vector3(1, 0, 0);
-
-        public Transform root => p == null ? this : p.root;
-
-        public int childCount => kids.Count;
-
-        public Transform GetChild(int index) => kids[index];
-
-        public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
+        internal Transform root => p == null ? this : p.root;
 
         /// <summary>Setting the parent keeps the world position, rotation and scale.</summary>
         public Transform parent
@@ -71,7 +44,7 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public void SetParent(Transform parent)
+        internal void SetParent(Transform parent)
         {
             for (Transform t = parent; t != null; t = t.p)
             {
@@ -94,9 +67,9 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 TransformPoint(Vector3 point) => position + rotation * Mul(lossyScale, point);
+        internal Vector3 TransformPoint(Vector3 point) => position + rotation * Mul(lossyScale, point);
 
-        public Vector3 InverseTransformPoint(Vector3 point) => Div(Inverse(rotation) * (point - position), lossyScale);
+        internal Vector3 InverseTransformPoint(Vector3 point) => Div(Inverse(rotation) * (point - position), lossyScale);
 
         public void LookAt(Transform target) => LookAt(target.position, new Vector3(0, 1, 0));
 
@@ -104,7 +77,7 @@ namespace UnityEngine
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, new Vector3(0, 1, 0));
 
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        internal void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 d = worldPosition - position;
             if (d.x * d.x + d.y * d.y + d.z * d.z > 1e-10f)

@@ -57,7 +57,7 @@ public class DayTests
     [Fact]
     public void DaylightSearchCreditsBuildsAndFindsThenLeadsToEquip()
     {
-        string folder = WriteSave(2, 0, 1000, ".22 Pistol", "Token", "Candi", "Oma", "Zed");
+        string folder = Play.WriteSave(2, 0, 1000, ".22 Pistol", null, "Token", "Candi", "Oma", "Zed");
         using (Play play = new Play(saveFolder: folder))
         {
             string printed = play.Do("wait 12", "tap Resume game", "wait 2", "tap OK", "wait 2", "look");
@@ -87,7 +87,7 @@ public class DayTests
     [Fact]
     public void VictoryAfterTheTwentiethNightThenPlayAgainResetsTheScore()
     {
-        string folder = WriteSave(2, 19, 5000, ".22 Pistol", "Token", "Candi", "Oma", "Zed");
+        string folder = Play.WriteSave(2, 19, 5000, ".22 Pistol", null, "Token", "Candi", "Oma", "Zed");
         using (Play play = new Play(saveFolder: folder))
         {
             string printed = play.Do("wait 12", "tap Resume game", "wait 3", "look");
@@ -109,7 +109,7 @@ public class DayTests
     [Fact]
     public void ResumeComesBackInItsModeWithSurvivorsWeaponsCountsAndScore()
     {
-        string folder = WriteSave(0, 5, 4321, "9mm Glock 17", "Token", "Candi", "Zed");
+        string folder = Play.WriteSave(0, 5, 4321, "9mm Glock 17", null, "Token", "Candi", "Zed");
         string night = Resume(folder, 0, "look", "tap Done", "look");
         Assert.Contains("Scenes: Night, Gym, GymAccent | Mode: Prepare", night);
         Assert.Contains("GUIText NumSandbagsText \"X 5\"", night);
@@ -142,21 +142,6 @@ public class DayTests
             play.Do("wait 12", "tap Resume game", "wait 3");
             return play.Do(commands);
         }
-    }
-
-    /// <summary>At the gym: 300 kills, 5 sandbags, 2 bombs, 3 cakes, 1 molotov, Easy.</summary>
-    static string WriteSave(int mode, int nights, int score, string tokenWeapon, params string[] survivors)
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "day-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        List<object> values = new List<object> { score, mode, "Gym", nights, survivors.Length };
-        values.AddRange(survivors);
-        values.AddRange(new object[] { 0, 0, 0, 0, 0, 0, 0, 2, ".22 Pistol", survivors.Length, "9mm Glock 17", 1, survivors.Length });
-        values.AddRange(survivors.SelectMany(name => new object[] { name, name == "Token" ? tokenWeapon : ".22 Pistol" }));
-        values.AddRange(new object[] { 300, nights, 5, 2, 3, 1, 0.7f });
-        File.WriteAllLines(Path.Combine(folder, "PlayerPrefs.txt"), values.Select((value, key) => (value is int ? "i" : value is float ? "f" : "s")
-            + "\t" + key + "\t" + Convert.ToString(value, CultureInfo.InvariantCulture)).Append("s\tSavedVersion\t1.0"));
-        return folder;
     }
 
     static string Line(string printed, string start)

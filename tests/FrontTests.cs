@@ -2,6 +2,7 @@
  * Jobs 1, 2 and 4 through the real start: the splash into the New/Resume screen, a new game at
  * each difficulty, and arming the survivors on the Equip screen.
  */
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -41,17 +42,10 @@ public class FrontTests
     [Fact]
     public void ArmingSurvivorsMovesWeaponsAndMojoAndDoneLeadsToChooseLocation()
     {
-        using (Play play = new Play())
+        string folder = Play.WriteSave(1, 1, 0, ".22 Pistol", "A Generic Cola", "Token", "Candi", "Oma", "Zed");
+        using (Play play = new Play(saveFolder: folder))
         {
-            play.Do("wait 12");
-            foreach (Weapon item in Globals.Instance.Weapons)
-            {
-                if (item.weaponName == "A Generic Cola")
-                {
-                    item.NumInInventory = 2;
-                }
-            }
-            string before = play.Do("tap Easy", "wait 3", "look");
+            string before = play.Do("wait 12", "tap Resume game", "wait 3", "look");
             Assert.Contains("GUIText TokenWeapon \".22 Pistol\"", before);
             Assert.Contains("GUITexture Item2Panel", before);
             Assert.Contains("GUIText Item2QtyText \"X 2\"", before);
@@ -66,6 +60,7 @@ public class FrontTests
 
             Assert.Contains("Mode: PickLocation", play.Do("tap 901,713", "wait 2", "look"));
         }
+        Directory.Delete(folder, true);
     }
 
     static string Line(string printed, string start)

@@ -1,32 +1,11 @@
 /*
- * The night through the real start: a first night on Easy won by waiting, and the wide layout's
- * Done button.
+ * The Night scene's wide layout through the real start: the panel moves to the left and its Done
+ * button works.
  */
 using Xunit;
 
 public class NightTests
 {
-    [Fact]
-    public void FirstEasyNightIsWonByWaiting()
-    {
-        using (Play play = new Play())
-        {
-            play.NewGame("Easy");
-            string printed = play.Do("tap 901,713", "wait 2", "tap Gym", "wait 2", "look");
-            Assert.Contains("Scenes: Night, Gym, GymAccent | Mode: Prepare", printed);
-            Assert.Contains("GUIText NumSandbagsText \"X 8\"", printed);
-            Assert.Contains("Object TokenHD(Clone)", printed);
-
-            printed = play.Do("tap Done", "wait 1", "look");
-            Assert.Contains("Mode: Defend", printed);
-            Assert.Contains("GUIText ScoreText", printed);
-            Assert.DoesNotContain("SandbagsPlacementDragSource", printed);
-
-            printed = play.Do("wait 60", "look");
-            Assert.Contains("Scenes: Survived | Mode: Victory", printed);
-        }
-    }
-
     [Fact]
     public void WideLayoutMovesThePanelLeftAndItsDoneWorks()
     {

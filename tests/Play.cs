@@ -2,7 +2,10 @@
  * Drives the real start in-process: its own save folder, typed commands in, printed text out.
  */
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -42,6 +45,25 @@ public sealed class Play : IDisposable
     public string NewGame(string difficulty = "Easy")
     {
         return Do("wait 12", "tap " + difficulty, "wait 3");
+    }
+
+    /// <summary>
+    /// A saved game as Globals.SaveGame writes it, in the PlayerPrefs file of a new save folder: at
+    /// the gym, 300 kills, 5 sandbags, 2 bombs, 3 cakes, 1 molotov, Easy, and two of a found item if given.
+    /// </summary>
+    public static string WriteSave(int mode, int nights, int score, string tokenWeapon, string foundItem, params string[] survivors)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "day-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        List<object> values = new List<object> { score, mode, "Gym", nights, survivors.Length };
+        values.AddRange(survivors);
+        values.AddRange(new object[] { 0, 0, 0, 0, 0, 0, 0, foundItem == null ? 2 : 3, ".22 Pistol", survivors.Length, "9mm Glock 17", 1 });
+        values.AddRange(foundItem == null ? new object[] { survivors.Length } : new object[] { foundItem, 2, survivors.Length });
+        values.AddRange(survivors.SelectMany(name => new object[] { name, name == "Token" ? tokenWeapon : ".22 Pistol" }));
+        values.AddRange(new object[] { 300, nights, 5, 2, 3, 1, 0.7f });
+        File.WriteAllLines(Path.Combine(folder, "PlayerPrefs.txt"), values.Select((value, key) => (value is int ? "i" : value is float ? "f" : "s")
+            + "\t" + key + "\t" + Convert.ToString(value, CultureInfo.InvariantCulture)).Append("s\tSavedVersion\t1.0"));
+        return folder;
     }
 
     public void Dispose()
