@@ -2,17 +2,11 @@
 // recorded in Engine.Controls; a release of button 0 inside a button makes it return true once.
 namespace UnityEngine
 {
+    // The engine's numbering (three a row, top row first), which GUIText.GetScreenRect relies on.
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        UpperLeft = 0,
+        MiddleCenter = 4
     }
 
     public class Font : Object
@@ -20,24 +14,16 @@ namespace UnityEngine
         public Font()
         {
         }
-
-        public Font(string name) => this.name = name;
     }
 
     public class GUIContent
     {
-        public string text = "";
-        public Texture image;
+        internal string text = "";
+        internal Texture image;
 
-        public GUIContent()
-        {
-        }
-
-        public GUIContent(string text) => this.text = text ?? "";
+        internal GUIContent(string text) => this.text = text ?? "";
 
         public GUIContent(Texture image) => this.image = image;
-
-        public GUIContent(string text, Texture image) : this(text) => this.image = image;
 
         internal string Label => text.Length > 0 || !image ? text : image.name;
     }
@@ -45,24 +31,19 @@ namespace UnityEngine
     public class GUIStyleState
     {
         public Color textColor = new Color(1, 1, 1, 1);
-        public Texture2D background;
     }
 
     public class GUIStyle
     {
-        public string name = "";
         public Font font;
-        public int fontSize;
         public TextAnchor alignment;
         public bool wordWrap;
-        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
+        public GUIStyleState normal = new GUIStyleState();
     }
 
     public class GUISkin : Object
     {
         public Font font;
-        public GUIStyle box = new GUIStyle(), button = new GUIStyle(), label = new GUIStyle(), window = new GUIStyle();
-        public GUIStyle horizontalSlider = new GUIStyle(), horizontalSliderThumb = new GUIStyle();
     }
 
     public static class GUI
@@ -92,24 +73,16 @@ namespace UnityEngine
 
         public static bool Button(Rect position, string text) => Button(position, new GUIContent(text), null);
 
-        public static bool Button(Rect position, Texture image) => Button(position, new GUIContent(image), null);
-
         public static bool Button(Rect position, GUIContent content) => Button(position, content, null);
 
-        public static bool Button(Rect position, string text, GUIStyle style) => Button(position, new GUIContent(text), style);
-
-        public static bool Button(Rect position, GUIContent content, GUIStyle style) =>
+        internal static bool Button(Rect position, GUIContent content, GUIStyle style) =>
             Engine.TakeClick(Engine.Record("Button", content.Label, null, position));
 
         public static void Label(Rect position, string text) => Engine.Record("Label", text, null, position);
 
         public static void Label(Rect position, string text, GUIStyle style) => Engine.Record("Label", text, null, position);
 
-        public static void Label(Rect position, GUIContent content) => Engine.Record("Label", content.Label, null, position);
-
         public static void Box(Rect position, string text) => Engine.Record("Box", text, null, position);
-
-        public static void Box(Rect position, GUIContent content) => Engine.Record("Box", content.Label, null, position);
 
         public static void DrawTexture(Rect position, Texture image) =>
             Engine.Record("DrawTexture", image ? image.name : "", null, position);
@@ -118,7 +91,7 @@ namespace UnityEngine
             HorizontalSlider(position, value, leftValue, rightValue, null, null);
 
         /// <summary>While button 0 is held or pressed inside, the value follows the pointer's x.</summary>
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue,
+        internal static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue,
             GUIStyle slider, GUIStyle thumb)
         {
             Rect abs = Engine.Record("HorizontalSlider", "", null, position);

@@ -33,13 +33,11 @@ namespace UnityEngine
 
         public Font font { get; set; }
 
-        public int fontSize { get; set; }
+        internal int fontSize { get; set; }
 
-        public TextAnchor anchor { get; set; }
+        internal TextAnchor anchor { get; set; }
 
-        public Vector2 pixelOffset { get; set; }
-
-        public Color color { get; set; } = new Color(1, 1, 1, 1);
+        internal Vector2 pixelOffset { get; set; }
 
         /// <summary>The text's approximate box (fontSize or 16 px a line, half that a character) placed by anchor.</summary>
         public override Rect GetScreenRect()

@@ -17,7 +17,7 @@ namespace GooglePlayGames
 
         public static bool DebugLogEnabled { get; set; }
 
-        public static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform();
+        internal static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform();
 
         public static PlayGamesPlatform Activate()
         {
@@ -35,7 +35,7 @@ namespace GooglePlayGames
         public ILocalUser localUser => user;
 
         // Scores of a board, highest first.
-        public IReadOnlyList<long> Scores(string board)
+        internal IReadOnlyList<long> Scores(string board)
         {
             return boards.TryGetValue(board, out List<long> list) ? list.OrderByDescending(s => s).ToList() : new List<long>();
         }
@@ -55,18 +55,6 @@ namespace GooglePlayGames
             callback?.Invoke(ok);
         }
 
-        public void ShowLeaderboardUI()
-        {
-            if (boards.Count == 0)
-            {
-                Engine.Log.WriteLine("Leaderboards: no scores");
-            }
-            foreach (string board in boards.Keys.OrderBy(b => b, StringComparer.Ordinal))
-            {
-                ShowLeaderboardUI(board);
-            }
-        }
-
         public void ShowLeaderboardUI(string leaderboardId)
         {
             IReadOnlyList<long> scores = Scores(leaderboardId);
@@ -79,7 +67,6 @@ namespace GooglePlayGames
     {
         public bool authenticated { get; private set; }
         public string userName => "Local Player";
-        public string id => "local";
 
         public void Authenticate(Action<bool> callback)
         {

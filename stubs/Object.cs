@@ -61,10 +61,6 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal bool activeFlag = true, keep, prefab;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -78,8 +74,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-
-        public GameObject gameObject => this;
 
         public int layer { get; set; }
 
@@ -99,7 +93,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-        public Component[] GetComponents(Type type) => comps.Where(c => !c.dead && type.IsInstanceOfType(c)).ToArray();
+        internal Component[] GetComponents(Type type) => comps.Where(c => !c.dead && type.IsInstanceOfType(c)).ToArray();
 
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 
@@ -116,8 +110,6 @@ namespace UnityEngine
             }
             return found;
         }
-
-        public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
 
         /// <summary>An active object by name, by path "A/B", or by root path "/A/B".</summary>
         public static GameObject Find(string name)
@@ -146,7 +138,5 @@ namespace UnityEngine
 
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Engine.objects.Where(g => !g.dead && g.tag == tag && g.activeInHierarchy).ToArray();
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
     }
 }

@@ -60,7 +60,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
+        internal Vector3 center = Vector3.zero;
         public float radius = 0.5f;
 
         private Vector3 WorldCenter => transform.position + Vector3.Scale(center, transform.localScale);
@@ -146,9 +146,9 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
+        internal const int IgnoreRaycastLayer = 1 << 2;
+        internal const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        internal const int AllLayers = ~0;
 
         // Enabled colliders on active in-scene objects whose layer is in the mask.
         private static List<Collider> Colliders(int layerMask)
@@ -190,19 +190,9 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(ray, out _, maxDistance, layerMask);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
         }
 
         // Whether any collider comes within radius of the segment from start to end.

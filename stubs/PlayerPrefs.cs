@@ -30,7 +30,7 @@ namespace UnityEngine
             }
         }
 
-        public static void Save()
+        internal static void Save()
         {
             if (file == null)
             {
@@ -48,12 +48,6 @@ namespace UnityEngine
             {
                 Save();
             }
-        }
-
-        public static void DeleteAll()
-        {
-            prefs.Clear();
-            Save();
         }
 
         public static int GetInt(string key, int defaultValue = 0) =>

@@ -30,7 +30,7 @@ namespace UnityEngine
             name = "Material";
         }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             name = source.name;
             color = source.color;
@@ -48,7 +48,7 @@ namespace UnityEngine
 
         public void SetTexture(string propertyName, Texture texture) => textures[propertyName] = texture;
 
-        public Texture GetTexture(string propertyName) => textures.TryGetValue(propertyName, out Texture t) ? t : null;
+        internal Texture GetTexture(string propertyName) => textures.TryGetValue(propertyName, out Texture t) ? t : null;
     }
 
     public class Mesh : Object
@@ -101,9 +101,9 @@ namespace UnityEngine
             set => m_Triangles = value != null ? (int[])value.Clone() : new int[0];
         }
 
-        public Bounds bounds { get; set; }
+        internal Bounds bounds { get; set; }
 
-        public void RecalculateBounds()
+        internal void RecalculateBounds()
         {
             if (m_Vertices.Length == 0)
             {
@@ -181,7 +181,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public static class RenderSettings
@@ -191,10 +190,6 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        public TextAsset()
-        {
-        }
-
         public TextAsset(string text)
         {
             this.text = text;
@@ -205,8 +200,8 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        // Seconds; the host may set it. A source playing the clip reports isPlaying for this long.
-        public float length { get; set; } = 1f;
+        // Seconds. A source playing the clip reports isPlaying for this long.
+        internal float length { get; set; } = 1f;
     }
 
     public class AudioSource : Behaviour

@@ -4,13 +4,7 @@ using System;
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile
-    {
-        string userName { get; }
-        string id { get; }
-    }
-
-    public interface ILocalUser : IUserProfile
+    public interface ILocalUser
     {
         bool authenticated { get; }
         void Authenticate(Action<bool> callback);
@@ -20,7 +14,6 @@ namespace UnityEngine.SocialPlatforms
     {
         ILocalUser localUser { get; }
         void ReportScore(long score, string board, Action<bool> callback);
-        void ShowLeaderboardUI();
     }
 
     // The platform in use until another is made active: a local player who signs in at once; scores go nowhere.
@@ -31,17 +24,11 @@ namespace UnityEngine.SocialPlatforms
         public ILocalUser localUser => user;
 
         public void ReportScore(long score, string board, Action<bool> callback) => callback?.Invoke(user.authenticated);
-
-        public void ShowLeaderboardUI()
-        {
-        }
     }
 
     internal class LocalUser : ILocalUser
     {
         public bool authenticated { get; private set; }
-        public string userName => "Local Player";
-        public string id => "0";
 
         public void Authenticate(Action<bool> callback)
         {
@@ -68,8 +55,6 @@ namespace UnityEngine
         public static ILocalUser localUser => Active.localUser;
 
         public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
-
-        public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
 
         // Back to the local platform (for a fresh run).
         internal static void ResetState() => active = null;

@@ -63,6 +63,8 @@ public class DayTests
             string printed = play.Do("wait 12", "tap Resume game", "wait 2", "tap OK", "wait 2", "look");
             Assert.Contains("Scenes: Daylight | Mode: Search", printed);
             Assert.Equal(4, Regex.Matches(printed, "HorizontalSlider \"\" = 6 ").Count);
+            Assert.Contains("Box \"Search\"", play.Do("tap HelpButton", "look"));
+            Assert.Contains("HorizontalSlider", play.Do("tap 20,20", "look"));
 
             printed = play.Do("tap 330,419", "tap 330,572", "look");
             Assert.Contains("GUIText ZedSearchHoursText \"None\"", printed);

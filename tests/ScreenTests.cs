@@ -1,8 +1,9 @@
 /*
- * Jobs 12, 13 and 15 through the real start: help on the screens that have it, French text, and
- * the Escape and Menu keys.
+ * Jobs 12, 13 and 15 through the real start: help on the screens that have it, French text and
+ * map, and the Escape and Menu keys.
  */
 using System;
+using UnityEngine;
 using Xunit;
 
 public class ScreenTests
@@ -34,6 +35,8 @@ public class ScreenTests
                 string printed = play.Do("wait 12", "look");
                 Assert.Contains("Button \"Facile\"", printed);
                 Assert.Contains("Button \"Classements\"", printed);
+                Assert.Contains("Mode: PickLocation", play.Do("tap Facile", "wait 3", "tap 901,713", "wait 2", "look"));
+                Assert.Equal("MapFrench", GameObject.Find("Map").GetComponent<Renderer>().sharedMaterial.mainTexture.name);
             }
         }
         finally
