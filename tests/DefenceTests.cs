@@ -75,6 +75,7 @@ public class DefenceTests
             Assert.Contains("GUIText NumMolotovsText \"x 1\"", printed);
             Assert.NotEqual(before, Line(printed, "GUIText ScoreText"));
 
+            Assert.Contains("Object Reticle(Clone) at 512,384", play.Do("drag \"TokenHD(Clone)\" w:24,6", "look"));
             Assert.Contains("Scenes: Survived | Mode: Victory", play.Do("wait 60", "look"));
         }
     }
