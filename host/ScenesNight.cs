@@ -1,8 +1,9 @@
 /*
  * The night: the Night scene (DefenseModeGlobals, Pathfinder and PrepareStandModeGUI with their
  * prefabs, the Prepare panel of drag sources and counts, the delete target, the camera over the
- * field), one scene per location (ground, zombie generator beyond x = 20, background, void
- * colliders) built from one table, and the "<Location>Accent" scenes shown on screens over 900 wide.
+ * field), one scene per location (ground at x >= 0, z >= 0 with its near corner at the origin, in
+ * the camera's view, zombie generator beyond x = 20, background, void colliders) built from one
+ * table, and the "<Location>Accent" scenes shown on screens over 900 wide.
  * The survivors stand near x = 13 and the zombies walk in from the right.
  */
 using UnityEngine;
@@ -21,16 +22,16 @@ internal static partial class Scenes
 
     static readonly NightLocation[] NightLocations =
     {
-        new NightLocation { Name = "Gym", Ground = new Rect(6, -2, 30, 17), Zombies = 6, Frequency = 3f },
-        new NightLocation { Name = "Alley", Ground = new Rect(6, 1, 34, 11), Zombies = 5, Frequency = 3f, Voids = new[] { new Rect(24, 9, 2, 3) } },
-        new NightLocation { Name = "PostOffice", Ground = new Rect(6, -2, 30, 17), Zombies = 6, Frequency = 3f },
-        new NightLocation { Name = "Warehouse", Ground = new Rect(4, -4, 36, 22), Zombies = 8, Frequency = 2.5f, Voids = new[] { new Rect(22, -4, 3, 4), new Rect(22, 13, 3, 5) } },
-        new NightLocation { Name = "RailYard", Ground = new Rect(4, -3, 38, 19), Zombies = 8, Frequency = 2.5f },
-        new NightLocation { Name = "PowerPlant", Ground = new Rect(6, -2, 32, 17), Zombies = 7, Frequency = 3f, Voids = new[] { new Rect(18, 11, 10, 1) } },
-        new NightLocation { Name = "Intersection", Ground = new Rect(4, -4, 36, 22), Zombies = 10, Frequency = 2f },
-        new NightLocation { Name = "Store", Ground = new Rect(6, 0, 28, 14), Zombies = 5, Frequency = 3.5f, HasAccent = false },
-        new NightLocation { Name = "Attic", Ground = new Rect(8, 1, 24, 11), Zombies = 4, Frequency = 4f },
-        new NightLocation { Name = "Basement", Ground = new Rect(8, 0, 26, 13), Zombies = 6, Frequency = 3f, Voids = new[] { new Rect(16, 0, 1, 3) } },
+        new NightLocation { Name = "Gym", Ground = new Rect(0, 0, 36, 17), Zombies = 6, Frequency = 3f },
+        new NightLocation { Name = "Alley", Ground = new Rect(0, 0, 40, 11), Zombies = 5, Frequency = 3f, Voids = new[] { new Rect(24, 8, 2, 3) } },
+        new NightLocation { Name = "PostOffice", Ground = new Rect(0, 0, 36, 17), Zombies = 6, Frequency = 3f },
+        new NightLocation { Name = "Warehouse", Ground = new Rect(0, 0, 40, 22), Zombies = 8, Frequency = 2.5f, Voids = new[] { new Rect(22, 0, 3, 4), new Rect(22, 17, 3, 5) } },
+        new NightLocation { Name = "RailYard", Ground = new Rect(0, 0, 42, 19), Zombies = 8, Frequency = 2.5f },
+        new NightLocation { Name = "PowerPlant", Ground = new Rect(0, 0, 38, 17), Zombies = 7, Frequency = 3f, Voids = new[] { new Rect(18, 13, 10, 1) } },
+        new NightLocation { Name = "Intersection", Ground = new Rect(0, 0, 40, 22), Zombies = 10, Frequency = 2f },
+        new NightLocation { Name = "Store", Ground = new Rect(0, 0, 34, 14), Zombies = 5, Frequency = 3.5f, HasAccent = false },
+        new NightLocation { Name = "Attic", Ground = new Rect(0, 0, 32, 11), Zombies = 4, Frequency = 4f },
+        new NightLocation { Name = "Basement", Ground = new Rect(0, 0, 34, 13), Zombies = 6, Frequency = 3f, Voids = new[] { new Rect(16, 0, 1, 3) } },
     };
 
     static void RegisterNight()
@@ -49,7 +50,7 @@ internal static partial class Scenes
 
     static void BuildNight()
     {
-        Camera camera = Art.MainCamera(new Vector3(29.6f, 23.27f, -9.3f), new Vector3(24f, 0f, 6f));
+        Camera camera = Art.MainCamera(new Vector3(29.6f, 23.27f, -9.3f), new Vector3(20f, 0f, 6f));
         Art.Object("Directional light", new Vector3(0, 10, 0)).AddComponent<Light>();
 
         GameObject night = Art.Object("Night", Vector3.zero);

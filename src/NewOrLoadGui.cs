@@ -118,7 +118,7 @@ public class NewOrLoadGUI : MonoBehaviour
         {
             if (GUI.Button(leadersButtonRect, Globals.Instance.localization.GetString(Localization.ResourceKey.Leaderboards)))
             {
-                (( GooglePlayGames.PlayGamesPlatform )Social.Active).ShowLeaderboardUI("LEADERBOARD_ID_PLACEHOLDER");
+                (( GooglePlayGames.PlayGamesPlatform )Social.Active).ShowLeaderboardUI("YOUR_LEADERBOARD_ID");
             }
         }
     }

@@ -9,7 +9,8 @@
  * through its centre, as a ray cast straight down would: no ground or a void collider (layer 13)
  * on it closes the cell; an obstacle's node collider (layer 9) leaves it open at a high cost and
  * marks it isObstacle. DirtyNodes reads the void and obstacles again, and once more on the next
- * frame to drop colliders destroyed at the end of this one.
+ * frame to drop colliders destroyed at the end of this one. DirtyNodes and a generator's
+ * registration report to DefenseModeGlobals.HandleAStarUpdated.
  *
  * CalcPath searches 8 neighbours with Euclidean steps; a diagonal step may not cut the corner of a
  * closed or obstacle cell. For a walker an obstacle costs more than any path around it, so it goes
@@ -60,7 +61,10 @@ public class Pathfinder : MonoBehaviour
 	{
 		// Generators live in the location's scene: its ground is there by now.
 		groundCheckedFrame = -1;
-		EnsureGrid();
+		if (EnsureGrid())
+		{
+			NotifyUpdated();
+		}
 	}
 
 	public void DirtyNodes()
@@ -117,7 +121,7 @@ public class Pathfinder : MonoBehaviour
 				PathNode node = (PathNode) cells[i];
 				PathResultNode step = new PathResultNode(node.position);
 				step.isObstacle = node.isObstacle;
-				if (i >= 2)
+				if (i >= 2 && !node.isObstacle)
 				{
 					PathNode previous = (PathNode) cells[i - 1];
 					PathNode beforePrevious = (PathNode) cells[i - 2];

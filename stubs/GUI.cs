@@ -90,12 +90,22 @@ namespace UnityEngine
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) =>
             HorizontalSlider(position, value, leftValue, rightValue, null, null);
 
-        /// <summary>While button 0 is held or pressed inside, the value follows the pointer's x.</summary>
+        static Rect? pressedSlider;
+
+        /// <summary>Once button 0 is pressed inside, the value follows the pointer's x, clamped to the ends, until release.</summary>
         internal static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue,
             GUIStyle slider, GUIStyle thumb)
         {
             Rect abs = Engine.Record("HorizontalSlider", "", null, position);
-            if ((Engine.held || Engine.downEdge) && Engine.PointerIn(abs) && abs.width > 0)
+            if (Engine.downEdge && Engine.PointerIn(abs))
+            {
+                pressedSlider = abs;
+            }
+            else if (!Engine.held)
+            {
+                pressedSlider = null;
+            }
+            if (pressedSlider.Equals(abs) && abs.width > 0)
             {
                 float t = System.Math.Clamp((Engine.px - abs.x) / abs.width, 0f, 1f);
                 value = leftValue + t * (rightValue - leftValue);

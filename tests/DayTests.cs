@@ -66,6 +66,7 @@ public class DayTests
             Assert.Contains("Box \"Search\"", play.Do("tap HelpButton", "look"));
             Assert.Contains("HorizontalSlider", play.Do("tap 20,20", "look"));
 
+            Assert.Contains("GUIText OmaSearchHoursText \"12 hours\"", play.Do("drag 583,112 1000,112", "look"));
             printed = play.Do("tap 330,419", "tap 330,572", "look");
             Assert.Contains("GUIText ZedSearchHoursText \"None\"", printed);
             Assert.Contains("GUIText NumSandbagsText \"x 9\"", printed);
@@ -101,6 +102,7 @@ public class DayTests
             printed = play.Do("tap Play again", "wait 2", "look");
             Assert.Contains("Scenes: NewOrLoad | Mode: NewOrLoad", printed);
             Assert.Contains("Button \"Resume game\"", printed);
+            Assert.Contains("Leaderboard YOUR_LEADERBOARD_ID (Local Player): 5000", play.Do("tap Leaderboards", "wait 1"));
 
             printed = play.Do("tap New game", "tap Easy", "wait 3", "tap 901,713", "wait 2", "tap Gym", "wait 2", "tap Done", "look");
             Assert.Contains("GUIText ScoreText \"Score: 0\"", printed);
@@ -123,6 +125,7 @@ public class DayTests
         Assert.Contains("Scenes: Equip | Mode: Equip", equip);
         Assert.Contains("GUIText TokenWeapon \"9mm Glock 17\"", equip);
         Assert.DoesNotContain("Object Oma ", equip);
+        Assert.DoesNotContain("OmaName", equip);
 
         for (int run = 0; run < 2; run++)
         {

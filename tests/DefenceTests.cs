@@ -39,15 +39,25 @@ public class DefenceTests
             Assert.Contains("GUIText NumSandbagsText \"X 8\"", deleted);
             Assert.DoesNotContain("Sandbags(Clone)", deleted);
 
-            string blocked = play.Do("drag \"TokenHD(Clone)\" w:6.5,-1.5", "drag SandbagsPlacementDragSource w:8.5,-1.5",
-                "drag SandbagsPlacementDragSource w:8.5,-0.5", "drag SandbagsPlacementDragSource w:8.5,0.5",
-                "drag SandbagsPlacementDragSource w:7.5,0.5", "drag SandbagsPlacementDragSource w:6.5,0.5", "tap HelpButton", "look");
+            // A tapped source leaves its piece at the field's corner, in view, from where it can be dragged on.
+            string corner = play.Do("tap SandbagsPlacementDragSource", "look");
+            Assert.Contains("GUIText NumSandbagsText \"X 7\"", corner);
+            Assert.Contains("Object Sandbags(Clone) at 105,473", corner);
+            Assert.Contains("Object Sandbags(Clone) at 147,484", play.Do("drag w:0,0 w:1.3,1.4", "look"));
+
+            string blocked = play.Do("drag \"TokenHD(Clone)\" w:0.5,0.5", "drag SandbagsPlacementDragSource w:1.5,0.5",
+                "drag SandbagsPlacementDragSource w:0.5,1.5", "tap HelpButton", "look");
             Assert.Contains("Label \"You have blocked the path", blocked);
 
             string prefs = Path.Combine(play.SaveFolder, "PlayerPrefs.txt");
             Assert.False(File.Exists(prefs) && File.ReadAllText(prefs).Contains("SavedVersion"));
             Assert.Contains("Mode: Defend", play.Do("tap 500,300", "tap Done", "wait 1", "look"));
             Assert.Contains("SavedVersion", File.ReadAllText(prefs));
+
+            using (Play resumed = new Play(saveFolder: play.SaveFolder))
+            {
+                Assert.Contains("Label \"You have blocked the path", resumed.Do("wait 12", "tap Resume game", "wait 3", "tap HelpButton", "look"));
+            }
         }
     }
 
@@ -75,7 +85,7 @@ public class DefenceTests
             Assert.Contains("GUIText NumMolotovsText \"x 1\"", printed);
             Assert.NotEqual(before, Line(printed, "GUIText ScoreText"));
 
-            Assert.Contains("Object Reticle(Clone) at 512,384", play.Do("drag \"TokenHD(Clone)\" w:24,6", "look"));
+            Assert.Contains("Object Reticle(Clone) at 512,384", play.Do("drag \"TokenHD(Clone)\" w:20,6", "look"));
             Assert.Contains("Scenes: Survived | Mode: Victory", play.Do("wait 60", "look"));
         }
     }

@@ -88,6 +88,10 @@ public class PathfinderTests
 		ArrayList path = Path(5.5f, false);
 		Assert.Equal(1, Obstacles(path));
 		Assert.Equal(16, path.Count);
+		// A head-on step into the barricade is not straight: the zombie meets it without an offset and mauls it.
+		Assert.True(((PathResultNode) path[7]).isStraight);
+		Assert.True(((PathResultNode) path[8]).isObstacle);
+		Assert.False(((PathResultNode) path[8]).isStraight);
 		Assert.Equal(new Vector3(17.5f, 0f, 5.5f), ((PathResultNode) path[path.Count - 1]).position);
 	}
 
