@@ -2,7 +2,9 @@
  * The people of the night: the survivors TokenHD, CandiHD, OmaHD and ZedHD (loaded by Globals), and
  * the zombies that ZombieGenerator loads by name, registered with and without "HD". Each is a
  * billboard with one animation per name (and, for survivors, per weapon category), an axis-aligned
- * collider on its layer, and the game data chosen for it here.
+ * collider on its layer, and the game data chosen for it here. A wave spends 2 to 6 of its budget
+ * (9 x the generator's difficulty) on each zombie, so that the waves of an Easy game's later nights
+ * can be met with the guns, bombs, molotovs and sandbags that the days give.
  */
 using System;
 using UnityEngine;
@@ -45,11 +47,11 @@ internal static partial class Prefabs
 
         GameObject hit = Particle("ZombieHit", 0.5f);
         GameObject fire = Particle("ZombieFire", 5f);
-        ZombiePrefab("Zombie", 100, 1.2f, 10, 0f, 1f, false, hit, fire);
-        ZombiePrefab("FemaleZombie", 80, 1.4f, 10, 0f, 1f, false, hit, fire);
-        ZombiePrefab("FastZombie", 70, 2.2f, 8, 3f, 1.5f, false, hit, fire);
-        ZombiePrefab("ClimberZombie", 90, 1.2f, 10, 5f, 2f, true, hit, fire);
-        ZombiePrefab("SoldierZombie", 250, 1f, 20, 8f, 3f, false, hit, fire);
+        ZombiePrefab("Zombie", 100, 1.2f, 10, 0f, 2f, false, hit, fire);
+        ZombiePrefab("FemaleZombie", 80, 1.4f, 10, 0f, 2f, false, hit, fire);
+        ZombiePrefab("FastZombie", 70, 2.2f, 8, 3f, 3f, false, hit, fire);
+        ZombiePrefab("ClimberZombie", 90, 1.2f, 10, 5f, 4f, true, hit, fire);
+        ZombiePrefab("SoldierZombie", 250, 1f, 20, 8f, 6f, false, hit, fire);
     }
 
     static void ZombiePrefab(string name, int hitPoints, float speed, int maulDamage, float minDifficulty, float cost, bool climbs, GameObject hit, GameObject fire)

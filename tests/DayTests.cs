@@ -1,6 +1,7 @@
 /*
- * Jobs 3, 5, 8, 9, 10 and 14 through the real start. Saved games are written as the stand-in's
- * PlayerPrefs file, in the order of Globals.SaveGame.
+ * Jobs 3, 5, 8, 9, 10 and 14 through the real start. Job 10 plays the README's twenty Easy nights
+ * from a new game; the other saved games are written as the stand-in's PlayerPrefs file, in the
+ * order of Globals.SaveGame.
  */
 using System;
 using System.Collections.Generic;
@@ -88,26 +89,39 @@ public class DayTests
     }
 
     [Fact]
-    public void VictoryAfterTheTwentiethNightThenPlayAgainResetsTheScore()
+    public void TheReadmesTwentyEasyNightsEndInVictoryAndPlayAgainResetsTheScore()
     {
-        string folder = Play.WriteSave(2, 19, 5000, ".22 Pistol", null, "Token", "Candi", "Oma", "Zed");
-        using (Play play = new Play(saveFolder: folder))
+        using (Play play = new Play(seed: 0))
         {
-            string printed = play.Do("wait 12", "tap Resume game", "wait 3", "look");
+            string printed = play.Do(ReadmeCommands("## Twenty nights on Easy"));
+            Assert.DoesNotContain("No target", printed);
             Assert.Contains("Movie: YouWin.3gp", printed);
             Assert.Contains("Scenes: VictoryMobilePlatforms | Mode: Victory", printed);
-            Assert.Contains("GUIText StatsText \"Rescued! You survived 20 nights on Easy.\\n\\nZombies killed: 300\"", printed);
-            Assert.Contains("Leaderboard YOUR_LEADERBOARD_ID (Local Player): 5000", printed);
+            Assert.Contains("GUIText StatsText \"Rescued! You survived 20 nights on Easy.", printed);
+            string board = Regex.Match(printed, "Leaderboard YOUR_LEADERBOARD_ID \\(Local Player\\): [0-9]+").Value;
+            Assert.NotEqual("", board);
 
             printed = play.Do("tap Play again", "wait 2", "look");
             Assert.Contains("Scenes: NewOrLoad | Mode: NewOrLoad", printed);
             Assert.Contains("Button \"Resume game\"", printed);
-            Assert.Contains("Leaderboard YOUR_LEADERBOARD_ID (Local Player): 5000", play.Do("tap Leaderboards", "wait 1"));
+            Assert.Contains(board, play.Do("tap Leaderboards", "wait 1"));
 
             printed = play.Do("tap New game", "tap Easy", "wait 3", "tap 901,713", "wait 2", "tap Gym", "wait 2", "tap Done", "look");
             Assert.Contains("GUIText ScoreText \"Score: 0\"", printed);
         }
-        Directory.Delete(folder, true);
+    }
+
+    /// <summary>The lines of the first fenced block after the README's heading.</summary>
+    static string[] ReadmeCommands(string heading)
+    {
+        string folder = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(folder, "README.md")))
+        {
+            folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
+        }
+        string readme = File.ReadAllText(Path.Combine(folder, "README.md"));
+        string[] parts = readme.Substring(readme.IndexOf(heading)).Split("```");
+        return parts[1].Split('\n');
     }
 
     [Fact]
