@@ -1,9 +1,8 @@
 /*
  * The Equip scene: ArmSurvivorsGUI over a full-screen back image, the three weapon list panels
  * on the left (scroll regions above and below them, Done at the top right, all in the back
- * image's art), the four armable survivors in a 2x2 grid on the right with their labels (the
- * survivor's children) and mojo bars, and the help button; an orthographic camera that is also the
- * survivors' camera.
+ * image's art), the four armable survivors in a 2x2 grid on the right with their labels and mojo
+ * bars, and the help button; an orthographic camera that is also the survivors' camera.
  */
 using UnityEngine;
 
@@ -86,8 +85,8 @@ internal static partial class Scenes
         }
         ArmableSurvivor survivor = o.AddComponent<ArmableSurvivor>();
         survivor.survivorName = name;
-        survivor.nameLabel = Art.GuiText(name + "Name", new Vector3(spot.x, spot.y - 0.13f, 2), "", o.transform);
-        survivor.weaponLabel = Art.GuiText(name + "Weapon", new Vector3(spot.x, spot.y - 0.18f, 2), "", o.transform);
+        survivor.nameLabel = Art.GuiText(name + "Name", new Vector3(spot.x, spot.y - 0.13f, 2));
+        survivor.weaponLabel = Art.GuiText(name + "Weapon", new Vector3(spot.x, spot.y - 0.18f, 2));
         survivor.acceptBeefJerkySound = Art.Clip(name + "Jerky");
         survivor.acceptChocolateSound = Art.Clip(name + "Chocolate");
         survivor.acceptCigarettesSound = Art.Clip(name + "Cigarettes");

@@ -139,7 +139,6 @@ public class DayTests
         Assert.Contains("Scenes: Equip | Mode: Equip", equip);
         Assert.Contains("GUIText TokenWeapon \"9mm Glock 17\"", equip);
         Assert.DoesNotContain("Object Oma ", equip);
-        Assert.DoesNotContain("OmaName", equip);
 
         for (int run = 0; run < 2; run++)
         {

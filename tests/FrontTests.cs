@@ -51,8 +51,13 @@ public class FrontTests
             Assert.Contains("GUIText Item2QtyText \"X 2\"", before);
             Assert.DoesNotContain("GUITexture Item3Panel", before);
 
-            string after = play.Do("drag Item1Panel Token", "drag Item2Panel Zed", "wait 1", "look");
-            Assert.Contains("GUIText TokenWeapon \"9mm Glock 17\"", after);
+            string after = play.Do("drag Item1Panel Candi", "drag Item2Panel Zed", "wait 1", "look");
+            Assert.Contains("GUIText CandiWeapon \"9mm Glock 17\"", after);
+            int[] figure = At(after, "Object Candi "), name = At(after, "GUIText CandiName"), weapon = At(after, "GUIText CandiWeapon");
+            Assert.InRange(name[0] - figure[0], -40, 40);
+            Assert.InRange(figure[1] - name[1], 50, 150);
+            Assert.InRange(weapon[0] - name[0], -40, 40);
+            Assert.InRange(name[1] - weapon[1], 20, 60);
             Assert.Contains("GUIText ZedWeapon \".22 Pistol\"", after);
             Assert.DoesNotContain("GUITexture Item2Panel", after);
             Assert.DoesNotContain("Item2QtyText", after);
@@ -66,5 +71,12 @@ public class FrontTests
     static string Line(string printed, string start)
     {
         return printed.Split('\n').Last(line => line.StartsWith(start));
+    }
+
+    /// <summary>The screen point that the line's " at X,Y" gives.</summary>
+    static int[] At(string printed, string start)
+    {
+        string[] point = Line(printed, start).Split(" at ").Last().Split(',');
+        return new[] { int.Parse(point[0]), int.Parse(point[1]) };
     }
 }
