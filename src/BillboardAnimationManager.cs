@@ -114,7 +114,7 @@ public class BillboardAnimationManager : MonoBehaviour {
 		}
 		else
 		{
-			if (forceStart && isPlayingOnce)
+			if (isPlayingOnce)
 			{
 				HandleAnimationFinished((BillboardAnimation)this.animationsByName[this.currentAnimation]);
 			}
@@ -145,9 +145,9 @@ public class BillboardAnimationManager : MonoBehaviour {
 	private void HandleAnimationFinished(BillboardAnimation finishedBillboardAnimation) {
 		if (this.pendingAnimation != BillboardAnimation.AnimationName.None) {
 			finishedBillboardAnimation.OnAnimationFinished -= this.animationFinishedHandler;
+			this.isPlayingOnce = false;
 			this.CurrentAnimation = this.pendingAnimation;
 			this.pendingAnimation = BillboardAnimation.AnimationName.None;
-			this.isPlayingOnce = false;
 		}
 		if (this.playOnceHandlers.ContainsKey(finishedBillboardAnimation.animationName))
 		{

@@ -341,16 +341,20 @@ public class DaylightGUI : MonoBehaviour {
 			foreach (Weapon weapon in Globals.Instance.Weapons) {
 				ownedBackup[weapon] = weapon.NumInInventory;
 			}
+			// Whether a search can find more than a lone Glock, so that the retries below can end
+			bool canFindMore = false;
 			do {
-				// Restore backup ownership list
+				// Restore backup ownership list, and forget what the discarded search found
 				foreach (Weapon weapon in Globals.Instance.Weapons) {
 					int numInInventory = (int) ownedBackup[weapon];
 					weapon.NumInInventory = (int) numInInventory;
 				}
+				itemsFound.Clear();
 				
 				// Get new items
 				foreach (Weapon weapon in (Globals.Instance.Weapons)) {
 					if (Globals.Instance.NightsSurvived >= weapon.minFindDay) {
+						canFindMore |= weapon.NumInInventory < 4 && weapon.weaponName != "9mm Glock 17";
 						float numHoursForOneDay = 2;
 						float probabilityForCurrentHour = searchTime / 12f * numHoursForOneDay;
 						if (!Globals.Instance.IsPaid && probabilityForCurrentHour < 0.166f) {
@@ -366,7 +370,7 @@ public class DaylightGUI : MonoBehaviour {
 						break;
 					}
 				}
-			} while (searchTime > 0 && !Globals.Instance.IsPaid && (itemsFound.Count == 0 || (itemsFound.Count == 1 && ((Weapon)itemsFound[0]).weaponName == "9mm Glock 17"))); // Only for those who haven't bought/rated the app yet.
+			} while (searchTime > 0 && !Globals.Instance.IsPaid && canFindMore && (itemsFound.Count == 0 || (itemsFound.Count == 1 && ((Weapon)itemsFound[0]).weaponName == "9mm Glock 17"))); // Only for those who haven't bought/rated the app yet.
 		}
 		
 		// Lock it in

@@ -57,9 +57,9 @@ public class DefeatGUI : MonoBehaviour, IMovieListener
 				showResultsFrame = Time.frameCount + 60;
 			}
 		}
-		else if (showResultsFrame > 0 && Time.frameCount >= showResultsFrame && Social.localUser.authenticated)
+		else if (showResultsFrame > 0 && Time.frameCount >= showResultsFrame)
 		{
-			if (!hasShownLeaderboard)
+			if (!hasShownLeaderboard && Social.localUser.authenticated)
 			{
 	        	((GooglePlayGames.PlayGamesPlatform) Social.Active).ShowLeaderboardUI("YOUR_LEADERBOARD_ID");
 				hasShownLeaderboard = true;

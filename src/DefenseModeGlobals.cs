@@ -50,6 +50,7 @@ public class DefenseModeGlobals : MonoBehaviour
 	public void OnDisable()
 	{
 		instance = null;
+		Globals.Instance.OnGameModeChanged -= gameModeChangedHandler;
 	}
 	
 	public void Awake()
@@ -328,12 +329,14 @@ public class DefenseModeGlobals : MonoBehaviour
 		if (!spongecakes.Contains(spongecake))
 		{
 			spongecakes.Add(spongecake);
+			zombieTargets = null;
 		}
 	}
 
 	public void UnregisterSpongecake(Spongecake spongecake)
 	{
 		spongecakes.Remove(spongecake);
+		zombieTargets = null;
 	}
 	
 	public Pathfinder Pathfinder

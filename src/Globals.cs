@@ -367,6 +367,7 @@ public class Globals : MonoBehaviour {
 		placedObstacles = new Hashtable();
 		placedSurvivors = new Hashtable();
 		placedBombs = new Hashtable();
+		placedSpongecakes = new Hashtable();
 		nightsStayed = new Hashtable();
 		nightLastStayed = new Hashtable();
 		environmentHeat = new Hashtable();

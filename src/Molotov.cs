@@ -29,7 +29,7 @@ public class Molotov : MonoBehaviour
         }
         else
         {
-            if (velocity.x != 0)
+            if (velocity.sqrMagnitude != 0)
             {
                 velocity.y -= 9.8F * Time.deltaTime;
                 transform.position = new Vector3(transform.position.x + velocity.x * Time.deltaTime,

@@ -59,7 +59,7 @@ public class PrepareModeGUI : MonoBehaviour {
                 if (!isColliding) {
                     if (this.obstaclePlacementMode == ObstaclePlacementMode.Sandbags) {
                         Instantiate(this.sandbagsPrefab, point, Quaternion.identity);
-                    } else if (this.obstaclePlacementMode == ObstaclePlacementMode.Sandbags) {
+                    } else if (this.obstaclePlacementMode == ObstaclePlacementMode.Bomb) {
                         Instantiate(this.bombPrefab, point, Quaternion.identity);
                     } else if (this.obstaclePlacementMode == ObstaclePlacementMode.Sandbags) {
                         Instantiate(this.spongecakePrefab, point, Quaternion.identity);
@@ -73,7 +73,7 @@ public class PrepareModeGUI : MonoBehaviour {
         float nodeSize = DefenseModeGlobals.Instance.Pathfinder.nodeSize;
         float halfNodeSize = nodeSize/2f;
         float retVal = val;
-        float mod = val % halfNodeSize;
+        float mod = (val % halfNodeSize + halfNodeSize) % halfNodeSize;
         if (mod < halfNodeSize/2f) {
             retVal = val - mod;
         } else {

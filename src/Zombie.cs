@@ -141,8 +141,14 @@ public class Zombie : MonoBehaviour
 
 				if (hitPoints <= 0)
 				{
+					if (obstacleToDestroy != null)
+					{
+						obstacleToDestroy.OnObstacleDestroyed -= obstacleDestroyedHandler;
+					}
 					hitPoints = 0;
 					gameObject.layer = 0;
+					// A burn kill scores the kill point as a shot kill does in TakeDamage.
+					Globals.Instance.ScoreManager.HandleZombieKilled();
 				}
 			}
 		}
@@ -323,7 +329,7 @@ public class Zombie : MonoBehaviour
 			{
 				if (obstacleToDestroy != null)
 				{
-					theObstacle.OnObstacleDestroyed -= obstacleDestroyedHandler;
+					obstacleToDestroy.OnObstacleDestroyed -= obstacleDestroyedHandler;
 				}
 				// When the obstacle falls, HandleObstacleDestroyed clears obstacleToDestroy, which
 				// lets the Move animation resume.

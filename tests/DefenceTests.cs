@@ -1,9 +1,13 @@
 /*
  * Jobs 6, 7 and 11 through the real start: preparing the defences, defending with a bomb and a
- * molotov, and a defeat that drops the saved game.
+ * molotov, and a defeat that drops the saved game; and rules the night rests on: one-shot
+ * animations, the zombies' targets and a kill by fire.
  */
+using System;
 using System.IO;
 using System.Linq;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using Xunit;
 
 public class DefenceTests
@@ -91,11 +95,65 @@ public class DefenceTests
     }
 
     [Fact]
+    public void AOneShotAnimationStartedDuringAnotherPlaysAndThenGivesBackTheLoopingOne()
+    {
+        using (Play play = new Play())
+        {
+            ToGym(play);
+            BillboardAnimationManager manager = GameObject.Find("TokenHD(Clone)").GetComponent<BillboardAnimationManager>();
+            BillboardAnimation.AnimationName looping = manager.CurrentAnimation;
+            // As a climbing zombie's ClimbOver follows its PrepareToClimb: 8 frames at 12 a second.
+            manager.PlayOnce(BillboardAnimation.AnimationName.Shoot);
+            play.Do("wait 0.5");
+            manager.PlayOnce(BillboardAnimation.AnimationName.Throw);
+            Assert.Equal(BillboardAnimation.AnimationName.Throw, manager.CurrentAnimation);
+            play.Do("wait 1");
+            Assert.Equal(looping, manager.CurrentAnimation);
+        }
+    }
+
+    [Fact]
+    public void AnEatenCakeIsNoLongerATargetAndAZombieBurnedToDeathScoresItsKill()
+    {
+        using (Play play = new Play())
+        {
+            ToGym(play);
+            // Only the fire kills: the zombies reach the cake and eat it.
+            Zombie.areInvincible = true;
+            try
+            {
+                string printed = play.Do("drag SpongecakePlacementDragSource w:26.5,6.5", "tap Done", "wait 12", "look");
+                play.Do("tap BurnButton", "tap " + Line(printed, "Object Zombie(Clone)").Split(' ').Last(), "wait 6");
+                // The molotov has landed; the zombies that it set alight burn to death over the next seconds.
+                Zombie[] zombies = DefenseModeGlobals.Instance.Zombies.Cast<Zombie>().ToArray();
+                int score = Globals.Instance.ScoreManager.Score;
+                printed = play.Do("wait 6", "look");
+                Assert.Contains("Mode: Defend", printed);
+                Assert.DoesNotContain("Spongecake(Clone)", printed);
+                for (int i = 0; i < 20; i++)
+                {
+                    Assert.True(DefenseModeGlobals.Instance.FindRandomTarget() != null);
+                }
+
+                int dead = zombies.Count(zombie => zombie.isBurning && zombie.HitPoints == 0);
+                Assert.True(dead > 0);
+                Assert.Equal(score + dead, Globals.Instance.ScoreManager.Score);
+            }
+            finally
+            {
+                Zombie.areInvincible = false;
+            }
+        }
+    }
+
+    [Fact]
     public void ABombAmongTheSurvivorsLosesTheGameAndDropsTheSave()
     {
         using (Play play = new Play())
         {
             ToGym(play);
+            // A player not signed in to the leaderboard service still gets the results and Play again.
+            Social.Active = new SignedOut();
             string printed = play.Do("drag BombPlacementDragSource w:14.5,7", "tap Done", "wait 1", "tap w:14.5,7", "wait 4", "look");
             Assert.Contains("Scenes: DefeatMobilePlatforms | Mode: Defeat", printed);
             Assert.Contains("GUIText NightsText \"Nights survived: 0\"", printed);
@@ -105,5 +163,13 @@ public class DefenceTests
             Assert.Contains("Button \"Easy\"", printed);
             Assert.DoesNotContain("Resume game", printed);
         }
+    }
+
+    sealed class SignedOut : ISocialPlatform, ILocalUser
+    {
+        public ILocalUser localUser => this;
+        public bool authenticated => false;
+        public void Authenticate(Action<bool> callback) => callback(false);
+        public void ReportScore(long score, string board, Action<bool> callback) => callback(false);
     }
 }
