@@ -150,7 +150,7 @@ public class Biped : MonoBehaviour {
 						if (!this.IsEthereal) {
 							// send out raycasts from the bottom of this character to the position the character will be in the next frame
 							RaycastHit hitInfo;
-							if (Physics.Raycast(new Vector3(this.transform.position.x,0,this.transform.position.z),velocity, out hitInfo, distanceToTravel + 0.2f, 512)) {
+							if (Physics.Raycast(new Vector3(this.transform.position.x,0,this.transform.position.z),velocity, out hitInfo, distanceToTravel + 0.2f, DefenseModeGlobals.LayerMaskObstacle)) {
 								bool handled = false;
 								PathNode hitNode = DefenseModeGlobals.Instance.Pathfinder.GetNodeAtPosition(hitInfo.collider.transform.position);
 								if (hitNode != null && this.problemNodes.Contains(hitNode)) {

@@ -26,8 +26,7 @@ public class Bomb : MonoBehaviour {
 		if (Globals.Instance.CurrentGameMode == Globals.GameMode.Prepare) {
 			if (isDragging) {
 				RaycastHit hit = new RaycastHit();
-				int bombPlacementLayerMask = 1 << 8;
-				if(Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0)), out hit, Mathf.Infinity, bombPlacementLayerMask)) {
+				if(Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0)), out hit, Mathf.Infinity, DefenseModeGlobals.LayerMaskGround)) {
 					Vector3 placementPoint = new Vector3(DefenseModeGlobals.Instance.RoundToNode(hit.point.x), 0.1f, DefenseModeGlobals.Instance.RoundToNode(hit.point.z));
 					UpdatePosition(placementPoint);
 				}
@@ -41,8 +40,7 @@ public class Bomb : MonoBehaviour {
 			// (e.g. pressing the Options button at night time will cause Toby's bombs
 			// to detonate).
 			RaycastHit hit = new RaycastHit();
-			int bombLayerMask = 1 << 15; // Bomb layer
-			if (Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0)), out hit, Mathf.Infinity, bombLayerMask) && hit.collider != null && hit.collider.gameObject == gameObject) {
+			if (Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0)), out hit, Mathf.Infinity, DefenseModeGlobals.LayerMaskBomb) && hit.collider != null && hit.collider.gameObject == gameObject) {
 				Globals.Instance.bombSelected = true;
 				OnMouseDown();
 			}
@@ -88,8 +86,7 @@ public class Bomb : MonoBehaviour {
 					float distanceToZombie = delta.magnitude;
 					delta = delta.normalized;
 					Ray blastRay = new Ray(transform.position, delta);
-					int layerMask = 1 << 9; // Bomb Ray layer
-					if (!Physics.Raycast(blastRay, out blastRayHit, distanceToZombie, layerMask)) {
+					if (!Physics.Raycast(blastRay, out blastRayHit, distanceToZombie, DefenseModeGlobals.LayerMaskObstacle)) {
 						zombie.TakeDamage(1000);
 						Globals.Instance.ScoreManager.HandleZombieBlownUp();
 					}
@@ -113,8 +110,7 @@ public class Bomb : MonoBehaviour {
 					float distanceToHuman = delta.magnitude;
 					delta = delta.normalized;
 					Ray blastRay = new Ray(transform.position, delta);
-					int layerMask = 1 << 9; // Bomb Ray layer
-					if (!Physics.Raycast(blastRay, out blastRayHit, distanceToHuman, layerMask)) {
+					if (!Physics.Raycast(blastRay, out blastRayHit, distanceToHuman, DefenseModeGlobals.LayerMaskObstacle)) {
 						Human human = (Human)humanGameObject.GetComponent(typeof(Human));
 						human.TakeDamage(1000);
 					}
@@ -129,7 +125,7 @@ public class Bomb : MonoBehaviour {
 		bool isValid = false;
 		Vector3 overlay = placementPoint;
 		overlay.y = 0;
-		if (Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, (1 << 9) | (1 << 13))) {
+		if (Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, DefenseModeGlobals.LayerMaskObstacle | DefenseModeGlobals.LayerMaskVoid)) {
 			DefenseModeGlobals.Instance.ShowInvalidObstacleGUI(overlay);
 			if (meshRenderer != null) {
 				meshRenderer.enabled = false;
@@ -170,7 +166,7 @@ public class Bomb : MonoBehaviour {
 					} else if (!UpdatePosition(preDragPosition)) { // This bomb used to be on the map, it's got no place to go, delete it. (This shouldn't happen unless the player modded their clock time)
 						Destroy(gameObject);
 					}
-					gameObject.layer = 15; // set layer back to Bomb so when it explodes it doesn't explode it
+					gameObject.layer = DefenseModeGlobals.LayerBomb; // set layer back to Bomb so when it explodes it doesn't explode it
 				}
 				isDragging = value;
 			}

@@ -417,7 +417,7 @@ public class DefenseModeGlobals : MonoBehaviour
 			int mostDangerousDist = int.MaxValue;
 			foreach (Zombie zombie in zombies)
 			{
-				int dist = zombie.IsSeekingSpongecake ? zombie.NodesRemainingToGoal + DefenseModeGlobals.LayerBomb : zombie.NodesRemainingToGoal;
+				int dist = zombie.IsSeekingSpongecake ? zombie.NodesRemainingToGoal + 15 : zombie.NodesRemainingToGoal;
 				if (dist < mostDangerousDist) {
 					mostDangerousDist = dist;
 					mostDangerousZombie = zombie;

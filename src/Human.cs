@@ -118,7 +118,7 @@ public class Human : MonoBehaviour
                                                                               0)),
                                    out hit,
                                    float.PositiveInfinity,
-                                   1 << 8))
+                                   DefenseModeGlobals.LayerMaskGround))
                 {
 
                     // Display a point for the GUI location that's on the terrain and in the defended area
@@ -133,17 +133,17 @@ public class Human : MonoBehaviour
                     isPlacementInvalid = Physics.CheckCapsule(new Vector3(hit.point.x, 0, hit.point.z), 
                                                              new Vector3(hit.point.x, 20, hit.point.z), 
                                                              0.51f, 
-                                                             1 << 9);
+                                                             DefenseModeGlobals.LayerMaskObstacle);
 
                     isInWaterPipe = Physics.CheckCapsule(new Vector3(hit.point.x, 0, hit.point.z), 
                                                              new Vector3(hit.point.x, 20, hit.point.z), 
                                                              0.85f, 
-                                                             1 << 13);
+                                                             DefenseModeGlobals.LayerMaskVoid);
 
                     isInWall = Physics.CheckCapsule(new Vector3(hit.point.x, 0, hit.point.z), 
                                                              new Vector3(hit.point.x, 20, hit.point.z), 
                                                              0.35f, 
-                                                             1 << 11);
+                                                             DefenseModeGlobals.LayerMaskHuman);
 
                     if (guiLoc.x > 20 || isPlacementInvalid || isInWaterPipe || isInWall)
                     {
@@ -241,7 +241,7 @@ public class Human : MonoBehaviour
                                                                                   0)),
                                        out hit,
                                        float.PositiveInfinity,
-                                       1 << 8))
+                                       DefenseModeGlobals.LayerMaskGround))
                     {
 
                         // Display a point for the GUI location that's on the terrain
@@ -559,7 +559,7 @@ public class Human : MonoBehaviour
                 {
 
                     // Re-enable collision management for the dragged object.
-                    gameObject.layer = 11;
+                    gameObject.layer = DefenseModeGlobals.LayerHuman;
 
                    DefenseModeGlobals.Instance.PrepareGUI.EndHumanPlacement();
                 }
@@ -611,7 +611,7 @@ public class Human : MonoBehaviour
         if (Physics.Raycast(shotRay,
                             out shootHit,
                             float.PositiveInfinity,
-                            (1 << 8) | (1 << 9) | (1 << 10) | (1 << 13)))
+                            DefenseModeGlobals.LayerMaskZombieAndObstacleAndGround | DefenseModeGlobals.LayerMaskVoid))
         {
             Zombie zombie = ((Component)shootHit.transform).GetComponent(typeof(Zombie)) as Zombie;
             if (zombie != null)

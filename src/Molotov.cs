@@ -108,7 +108,7 @@ public class Molotov : MonoBehaviour
                 collideUnitVector = collideUnitVector.normalized;
                 Ray ray = new Ray(transform.position, collideUnitVector);
 
-                if (!Physics.Raycast(ray, out raycastHit, dist, 1 << 9) && !zombie.isBurning)
+                if (!Physics.Raycast(ray, out raycastHit, dist, DefenseModeGlobals.LayerMaskObstacle) && !zombie.isBurning)
                 {
                     zombie.isBurning = true;
                     Globals.Instance.ScoreManager.HandleZombieBurned();

@@ -75,7 +75,7 @@ public class Obstacle : MonoBehaviour
         Obstacle up = null;
         Obstacle down = null;
 
-        Collider[] hitColliders = Physics.OverlapSphere (transform.position, DefenseModeGlobals.Instance.Pathfinder.nodeSize * 0.75f, 1 << 9);
+        Collider[] hitColliders = Physics.OverlapSphere (transform.position, DefenseModeGlobals.Instance.Pathfinder.nodeSize * 0.75f, DefenseModeGlobals.LayerMaskObstacle);
         foreach (Collider collide in hitColliders)
         {
             if (collide.gameObject != gameObject)
@@ -153,7 +153,7 @@ public class Obstacle : MonoBehaviour
             {
                 int yAdjust = 0;
                 RaycastHit raycastHit = new RaycastHit(); 
-                if (Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, (Input.mousePosition.y + yAdjust) / Screen.height, 0)), out raycastHit, float.PositiveInfinity, 1 << 8))
+                if (Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, (Input.mousePosition.y + yAdjust) / Screen.height, 0)), out raycastHit, float.PositiveInfinity, DefenseModeGlobals.LayerMaskGround))
                 {
                     Vector3 placementPoint = new Vector3(DefenseModeGlobals.Instance.RoundToNode(raycastHit.point.x),
                                                          0.3F,
@@ -213,17 +213,17 @@ public class Obstacle : MonoBehaviour
         bool overPlacingObstacle = false;
         if (!force)
         {
-            if (Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, 1 << 9))
+            if (Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, DefenseModeGlobals.LayerMaskObstacle))
             {
                 overPlacingObstacle = true;
             }
 
-            if (!overPlacingObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.6f, 1 << 13))
+            if (!overPlacingObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.6f, DefenseModeGlobals.LayerMaskVoid))
             {
                 overPlacingObstacle = true;
             }
 
-            if (!overPlacingObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.51f, 1 << 11))
+            if (!overPlacingObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.51f, DefenseModeGlobals.LayerMaskHuman))
             {
                 overPlacingObstacle = true;
             }
@@ -327,7 +327,7 @@ public class Obstacle : MonoBehaviour
                         }
                     }
 
-                    nodeCollider.layer = 9; // Obstacles layer
+                    nodeCollider.layer = DefenseModeGlobals.LayerObstacle;
                 }
 
                 isDragging = value;

@@ -49,13 +49,13 @@ public class PrepareModeGUI : MonoBehaviour {
                         new Vector3(
                             Input.mousePosition.x/Screen.width, 
                             Input.mousePosition.y/Screen.height, 0f)), 
-                    out hit, Mathf.Infinity, 256);
+                    out hit, Mathf.Infinity, DefenseModeGlobals.LayerMaskGround);
             if (isHit) {
                 Vector3 point = new Vector3(RoundToNode(hit.point.x), 2.5f, RoundToNode(hit.point.z));
                 bool isColliding = Physics.CheckCapsule(
                             new Vector3(point.x, 0f, point.z),
                             new Vector3(point.x, 20f, point.z), 2f,
-                            512);
+                            DefenseModeGlobals.LayerMaskObstacle);
                 if (!isColliding) {
                     if (this.obstaclePlacementMode == ObstaclePlacementMode.Sandbags) {
                         Instantiate(this.sandbagsPrefab, point, Quaternion.identity);

@@ -22,9 +22,9 @@ public class Spongecake : MonoBehaviour {
 	private void Update() {
 		if(Globals.Instance.CurrentGameMode == Globals.GameMode.Prepare && isDragging) {
 			RaycastHit hit = new RaycastHit();
-			// Mask 0x100 limits this ray to layer 8. The hit point is rounded to a grid node and
+			// This ray hits only the ground. The hit point is rounded to a grid node and
 			// lifted to a height of 0.1.
-			if (Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3((Input.mousePosition.x / Screen.width), (Input.mousePosition.y / Screen.height), 0)), out hit, float.PositiveInfinity, 0x100)) {
+			if (Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3((Input.mousePosition.x / Screen.width), (Input.mousePosition.y / Screen.height), 0)), out hit, float.PositiveInfinity, DefenseModeGlobals.LayerMaskGround)) {
 				Vector3 placementPoint = new Vector3(DefenseModeGlobals.Instance.RoundToNode(hit.point.x), 0.1f, DefenseModeGlobals.Instance.RoundToNode(hit.point.z));
 				UpdatePosition(placementPoint);
 			}
@@ -32,9 +32,9 @@ public class Spongecake : MonoBehaviour {
 
 		if (Input.GetMouseButtonDown(0)) {
 			RaycastHit hit = new RaycastHit();		
-			// Mask 0x20000 selects layer 17, the layer a cake returns to after a drop. While it is
+			// This ray hits only the sponge cake layer, the layer a cake returns to after a drop. While it is
 			// being dragged the cake sits on layer 0, so this ray cannot pick it again.
-			if (Physics.Raycast (Camera.main.ViewportPointToRay (new Vector3 ((Input.mousePosition.x / Screen.width), (Input.mousePosition.y / Screen.height), 0)), out hit, float.PositiveInfinity, 0x20000) && 
+			if (Physics.Raycast (Camera.main.ViewportPointToRay (new Vector3 ((Input.mousePosition.x / Screen.width), (Input.mousePosition.y / Screen.height), 0)), out hit, float.PositiveInfinity, DefenseModeGlobals.LayerMaskSpongecake) && 
 				hit.collider != null && hit.collider.gameObject == gameObject && !Globals.Instance.bombSelected) {
 				OnMouseDown ();
 			}
@@ -60,7 +60,7 @@ public class Spongecake : MonoBehaviour {
 		gridPos.y = 0;
 		
 		if (placementPoint.z < 0 || !DefenseModeGlobals.Instance.IsValidNodePos(placementPoint) ||
-		    Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, (1 << 9) | (1 << 13))) {
+		    Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, DefenseModeGlobals.LayerMaskObstacle | DefenseModeGlobals.LayerMaskVoid)) {
 			DefenseModeGlobals.Instance.ShowInvalidObstacleGUI(gridPos);
 
 			if (meshRenderer != null) {
@@ -112,7 +112,7 @@ public class Spongecake : MonoBehaviour {
 						Destroy(gameObject);
 					}
 					
-					gameObject.layer = 17;
+					gameObject.layer = DefenseModeGlobals.LayerSpongecake;
 				}
 
 				isDragging = value;

@@ -33,9 +33,9 @@ public class SpongecakePlacementDragSource : MonoBehaviour
 			isFirstUpdate = false;
 		}
 		
-		// Presses are ignored while deployment is zero, and the bounds check below includes the
+		// Presses are ignored while deployment is None, and the bounds check below includes the
 		// rect's edges.
-		if (Globals.Instance.deployment != 0 && Input.GetMouseButtonDown (0))
+		if (Globals.Instance.deployment != Globals.DeploymentType.None && Input.GetMouseButtonDown (0))
 		{
 			if (Input.mousePosition.x >= rect.xMin &&
 			    Input.mousePosition.y >= rect.yMin &&
