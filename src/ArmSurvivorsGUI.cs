@@ -269,8 +269,7 @@ public class ArmSurvivorsGUI : MonoBehaviour
 		else {
 			this.backImage.color = normalBackImageColor;
 			if (Input.GetMouseButtonDown (0)) {
-				Vector3 mousePosition = Input.mousePosition;
-				mousePosition = new Vector3 (
+				Vector3 mousePosition = new Vector3 (
 					Input.mousePosition.x* Globals.Instance.MouseWidthFactor,
 					Input.mousePosition.y* Globals.Instance.MouseHeightFactor,
 					Input.mousePosition.z);

@@ -17,10 +17,8 @@ public class CameraWander : MonoBehaviour {
 	public void Update () {
 		Vector3 nextPosition = GetComponent<Camera>().transform.position;
 		
-		float xOffset = 0.0f;
-		float yOffset = 0.0f;
-		xOffset = (perlinNoiseGenerator.Function(xPerlinTime * 0.05f)) * 0.01f;
-		yOffset = (perlinNoiseGenerator.Function(yPerlinTime * 0.05f)) * 0.01f;
+		float xOffset = (perlinNoiseGenerator.Function(xPerlinTime * 0.05f)) * 0.01f;
+		float yOffset = (perlinNoiseGenerator.Function(yPerlinTime * 0.05f)) * 0.01f;
 		
 		if (nextPosition.x < -7.4f) {
 			while (xOffset <= 0.0f) {

@@ -231,12 +231,11 @@ public class DaylightGUI : MonoBehaviour {
 	
 	public void UpdateViewedItem(int index) {
 		Weapon formerViewedWeapon = (Weapon) itemsFound[index];
-		int spriteSize = 64;
 		
 		searchResultText.text = formerViewedWeapon.weaponName;
 		searchResultImage.texture = formerViewedWeapon.panelTexture;
 		
-		spriteSize = 128;
+		int spriteSize = 128;
 		
 		searchResultImage.gameObject.transform.position = new Vector3(0, 0, 0.5f);
 		searchResultImage.gameObject.transform.localScale = Vector3.zero;
@@ -346,8 +345,7 @@ public class DaylightGUI : MonoBehaviour {
 			do {
 				// Restore backup ownership list, and forget what the discarded search found
 				foreach (Weapon weapon in Globals.Instance.Weapons) {
-					int numInInventory = (int) ownedBackup[weapon];
-					weapon.NumInInventory = (int) numInInventory;
+					weapon.NumInInventory = (int) ownedBackup[weapon];
 				}
 				itemsFound.Clear();
 				

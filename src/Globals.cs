@@ -267,7 +267,6 @@ public class Globals : MonoBehaviour {
 		
 		set {
 			tokenMojo = value;
-			tokenMojo = value;			
 			if (tokenMojo < 0) {
 				tokenMojo = 0;
 			}
@@ -883,7 +882,7 @@ public class Globals : MonoBehaviour {
 		foreach(string key in keys) {
 			if(key != selectedEnvironmentName) {
 				float heat = (float)environmentHeat[key];
-				heat -= (float)0.33;
+				heat -= 0.33f;
 				if(heat < 0.0) {
 					heat = 0.0f;
 				}
@@ -1002,13 +1001,11 @@ public class Globals : MonoBehaviour {
 	
 	private AudioClip PickRandomClip(AudioClip[] clips)
 	{
-		AudioClip clip = null;
 		int clipIndex = (int)(UnityEngine.Random.value * clips.Length);
 		if(clipIndex >= clips.Length) {
 			clipIndex = clips.Length - 1;	
 		}
-		clip = clips[clipIndex];
-		return clip;
+		return clips[clipIndex];
 	}
 	
 	public void RecordObstacles(ArrayList obstacles)
@@ -1404,8 +1401,7 @@ public class Globals : MonoBehaviour {
 			height *= 2;
 		}
 		
-		Rect result = new Rect(x, y, width, height);
-		return result;
+		return new Rect(x, y, width, height);
 	}
 
     public void Awake()
@@ -1480,7 +1476,7 @@ public class Globals : MonoBehaviour {
 			});
 		}
 
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		localization = GetComponent<Localization>();		
 		isGenuine = true;
 		deployment = DeploymentType.MobileDeployment;

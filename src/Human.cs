@@ -72,7 +72,7 @@ public class Human : MonoBehaviour
 
     public void HandleInstantiatedForArming()
     {
-        label = ((Component)this.transform.parent).gameObject.GetComponentInChildren(typeof(GUIText)) as GUIText;
+        label = this.transform.parent.gameObject.GetComponentInChildren(typeof(GUIText)) as GUIText;
         UpdateLabel();
     }
 
@@ -245,10 +245,7 @@ public class Human : MonoBehaviour
                     {
 
                         // Display a point for the GUI location that's on the terrain
-                        Vector3 guiLoc = hit.point;
-                        guiLoc.y = 0;
-
-                        reticle.transform.position = new Vector3(hit.point.x, hit.point.y, hit.point.z);
+                        reticle.transform.position = hit.point;
                     }
                 }
 
@@ -325,8 +322,7 @@ public class Human : MonoBehaviour
 
                         animationManager.CurrentAnimation = BillboardAnimation.AnimationName.Idle;
 
-                        Zombie hitZombie = null;
-                        hitZombie = ChooseTargetZombie();
+                        Zombie hitZombie = ChooseTargetZombie();
 
                         if(hitZombie != null)
                         {
@@ -404,7 +400,7 @@ public class Human : MonoBehaviour
                 if (zombie.HitPoints > 0)
                 {
                     // Exclude the reticle Y dimension.
-                    Vector3 zombiePos = ((Component)zombie).transform.position;
+                    Vector3 zombiePos = zombie.transform.position;
                     zombiePos.y = 0;
 
                     Vector3 distVec = new Vector3(zombiePos.x - reticle.transform.position.x,
@@ -613,14 +609,13 @@ public class Human : MonoBehaviour
                             float.PositiveInfinity,
                             DefenseModeGlobals.LayerMaskZombieAndObstacleAndGround | DefenseModeGlobals.LayerMaskVoid))
         {
-            Zombie zombie = ((Component)shootHit.transform).GetComponent(typeof(Zombie)) as Zombie;
+            Zombie zombie = shootHit.transform.GetComponent(typeof(Zombie)) as Zombie;
             if (zombie != null)
             {
                 // Display an overpenetration particle effect, if applicable.
                 if (zombie.overpenetrationParticlePrefab != null)
                 {
-                    Vector3 instantiationPoint;
-                    instantiationPoint = shootHit.point;
+                    Vector3 instantiationPoint = shootHit.point;
                     // Shoot through the current zombie target, but we don't want to blow particles through the zombie.
                     if ((instantiationPoint - zombie.transform.position).sqrMagnitude > 0.25f * 0.25f)
                     {
@@ -649,7 +644,7 @@ public class Human : MonoBehaviour
                     {
                         shotParticle.transform.LookAt(this.transform);
                     }
-                    shotParticle.transform.parent = ((Component)zombie).transform;
+                    shotParticle.transform.parent = zombie.transform;
                 }
 
                 zombie.TakeDamage((int)(averageShotDamage + ((UnityEngine.Random.value - 0.5f) * averageShotDamage * 0.25f)));

@@ -91,8 +91,7 @@ public class Localization : MonoBehaviour
 
     void LoadStrings(TextAsset asset)
     {
-        string buf = asset.text;
-        string[] lines = buf.Split(new char[]{'\n'}, StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = asset.text.Split(new char[]{'\n'}, StringSplitOptions.RemoveEmptyEntries);
         foreach (string line in lines)
         {
             string[] segs = line.Split(new char[]{'='}, StringSplitOptions.RemoveEmptyEntries);

@@ -151,9 +151,8 @@ public class Obstacle : MonoBehaviour
         {
             if (isDragging)
             {
-                int yAdjust = 0;
                 RaycastHit raycastHit = new RaycastHit(); 
-                if (Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, (Input.mousePosition.y + yAdjust) / Screen.height, 0)), out raycastHit, float.PositiveInfinity, DefenseModeGlobals.LayerMaskGround))
+                if (Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(Input.mousePosition.x / Screen.width, Input.mousePosition.y / Screen.height, 0)), out raycastHit, float.PositiveInfinity, DefenseModeGlobals.LayerMaskGround))
                 {
                     Vector3 placementPoint = new Vector3(DefenseModeGlobals.Instance.RoundToNode(raycastHit.point.x),
                                                          0.3F,

@@ -138,8 +138,7 @@ public class PrepareStandModeGUI : MonoBehaviour {
             }
 
             if (Globals.Instance.NumSandbagsToPlace > 0) {
-                int num = Globals.Instance.NumSandbagsToPlace;
-                if (num == 11) {
+                if (Globals.Instance.NumSandbagsToPlace == 11) {
                     this.numSandbagsText.text = "X 1 1";
                 } else {
                     this.numSandbagsText.text = "X " + Globals.Instance.NumSandbagsToPlace;
