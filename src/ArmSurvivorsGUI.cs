@@ -161,14 +161,14 @@ public class ArmSurvivorsGUI : MonoBehaviour
 		foreach ( Weapon weapon in Globals.Instance.Weapons ) {
 			tempWeapons.Add (weapon);
 		}
-		ArrayList noResults = new ArrayList();
+		ArrayList emptyWeapons = new ArrayList();
 		foreach (Weapon w in tempWeapons) {
 			if ( w.NumInInventory == 0) {
-				noResults.Add (w);
+				emptyWeapons.Add (w);
 			}
 		}
-		foreach (Weapon unused in noResults) {
-			tempWeapons.Remove (unused);
+		foreach (Weapon emptyWeapon in emptyWeapons) {
+			tempWeapons.Remove (emptyWeapon);
 		}
 		weapons = new Weapon[ tempWeapons.Count ];
 		int i = 0;
@@ -254,9 +254,9 @@ public class ArmSurvivorsGUI : MonoBehaviour
 	}
 	
 	private void UpdateVisualMojoLevel( GUITexture levelTexture, float level ) {
-		Rect i = levelTexture.pixelInset;
-		i.height = level * 74;
-		levelTexture.pixelInset = i;
+		Rect inset = levelTexture.pixelInset;
+		inset.height = level * 74;
+		levelTexture.pixelInset = inset;
 		
 	}
 	

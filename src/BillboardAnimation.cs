@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class BillboardAnimation : MonoBehaviour {
 	public delegate void AnimationFinishedHandler(BillboardAnimation finishedBillboardAnimation);
-	public delegate void AnimationSoundHandler(BillboardAnimation finishedBillboardAnimation);
+	public delegate void AnimationSoundHandler(BillboardAnimation soundingBillboardAnimation);
 	public event AnimationFinishedHandler OnAnimationFinished;
 	public event AnimationSoundHandler OnAnimationSoundPlaying;
 	

@@ -93,13 +93,13 @@ public class Bomb : MonoBehaviour {
 				}
 			}
 			
-			ArrayList nearbyHumans = new ArrayList();
+			ArrayList humans = new ArrayList();
 			foreach (GameObject human in DefenseModeGlobals.Instance.Humans) {
-				nearbyHumans.Add(human);
+				humans.Add(human);
 			}
 			
 			// Blow up the humans
-			foreach (GameObject humanGameObject in nearbyHumans) {
+			foreach (GameObject humanGameObject in humans) {
 				Vector3 distance = humanGameObject.transform.position - transform.position;
 				distance.y = 0;
 				if (distance.sqrMagnitude <= blastRadiusSquared) {

@@ -230,10 +230,10 @@ public class DaylightGUI : MonoBehaviour {
 	}
 	
 	public void UpdateViewedItem(int index) {
-		Weapon formerViewedWeapon = (Weapon) itemsFound[index];
+		Weapon viewedWeapon = (Weapon) itemsFound[index];
 		
-		searchResultText.text = formerViewedWeapon.weaponName;
-		searchResultImage.texture = formerViewedWeapon.panelTexture;
+		searchResultText.text = viewedWeapon.weaponName;
+		searchResultImage.texture = viewedWeapon.panelTexture;
 		
 		int spriteSize = 128;
 		

@@ -240,10 +240,10 @@ public class DefenseModeGlobals : MonoBehaviour
 			// Shake the main camera if it's shaking.
 			if (shakeAmount > 0)
 			{
-				Vector3 shakeOffset = new Vector3(originalCamPos.x + (Random.value-0.5f) * 5 * shakeAmount,
+				Vector3 shakenCamPos = new Vector3(originalCamPos.x + (Random.value-0.5f) * 5 * shakeAmount,
 							originalCamPos.y + (Random.value-0.5f) * 5 * shakeAmount,
 							originalCamPos.z + (Random.value-0.5f) * 5 * shakeAmount);
-				Camera.main.transform.position = shakeOffset;
+				Camera.main.transform.position = shakenCamPos;
 				shakeAmount -= Time.deltaTime * 2;
 				if (shakeAmount <= 0)
 				{
@@ -606,9 +606,9 @@ public class DefenseModeGlobals : MonoBehaviour
 			// End of the current game mode is the begin of the Stand game mode.
 			
 			// Back-credit all the un-deployed bombs and spongecakes.
-			foreach (GameObject world_human in humans)
+			foreach (GameObject humanObject in humans)
 			{
-			    Human human = (Human) world_human.GetComponent(typeof(Human));
+			    Human human = (Human) humanObject.GetComponent(typeof(Human));
 			    human.Weapon.NumInInventory = human.Weapon.NumInInventory + 1;
 			}
 			

@@ -1059,8 +1059,8 @@ public class Globals : MonoBehaviour {
 		if(placedSpongecakes.Contains(selectedEnvironmentName))
 		{
 			ArrayList recordedSpongecakes = (ArrayList)placedSpongecakes[selectedEnvironmentName];
-			foreach(RecordedSpongecake spo in recordedSpongecakes) {
-				yield return spo;	
+			foreach(RecordedSpongecake rec in recordedSpongecakes) {
+				yield return rec;	
 			}
 		}
 	}

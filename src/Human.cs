@@ -129,7 +129,7 @@ public class Human : MonoBehaviour
                     // To determine whether to display the invalid or valid icon, we'll check if there's
                     // anything in the vertical column at the placement point. If there is, we'll display the
                     // invalid icon.
-                    bool isPlacementInvalid, isInWaterPipe, isInWall;
+                    bool isPlacementInvalid, isInWaterPipe, isOnOtherHuman;
                     isPlacementInvalid = Physics.CheckCapsule(new Vector3(hit.point.x, 0, hit.point.z), 
                                                              new Vector3(hit.point.x, 20, hit.point.z), 
                                                              0.51f, 
@@ -140,12 +140,12 @@ public class Human : MonoBehaviour
                                                              0.85f, 
                                                              DefenseModeGlobals.LayerMaskVoid);
 
-                    isInWall = Physics.CheckCapsule(new Vector3(hit.point.x, 0, hit.point.z), 
+                    isOnOtherHuman = Physics.CheckCapsule(new Vector3(hit.point.x, 0, hit.point.z), 
                                                              new Vector3(hit.point.x, 20, hit.point.z), 
                                                              0.35f, 
                                                              DefenseModeGlobals.LayerMaskHuman);
 
-                    if (guiLoc.x > 20 || isPlacementInvalid || isInWaterPipe || isInWall)
+                    if (guiLoc.x > 20 || isPlacementInvalid || isInWaterPipe || isOnOtherHuman)
                     {
                         DefenseModeGlobals.Instance.ShowInvalidObstacleGUI(guiLoc);
                         meshRenderer.enabled = false;
@@ -322,9 +322,9 @@ public class Human : MonoBehaviour
 
                         animationManager.CurrentAnimation = BillboardAnimation.AnimationName.Idle;
 
-                        Zombie hitZombie = ChooseTargetZombie();
+                        Zombie targetZombie = ChooseTargetZombie();
 
-                        if(hitZombie != null)
+                        if(targetZombie != null)
                         {
                             if(shotsRemaining <= 0)
                             {
@@ -332,7 +332,7 @@ public class Human : MonoBehaviour
                             }
                             else if(Time.time >= nextShootBurstTime)
                             {
-                                Shoot(hitZombie);
+                                Shoot(targetZombie);
                                 nextShootBurstTime = Time.time + shootFrequency + ((UnityEngine.Random.value - 0.5f) * 0.25f * shootFrequency);
                                 shotsRemaining--;
                             }
@@ -384,7 +384,7 @@ public class Human : MonoBehaviour
 
     private Zombie ChooseTargetZombie()
     {
-        Zombie hitZombie = null;
+        Zombie targetZombie = null;
 
         // If there is a reticle, prefer to shoot at something near the reticle.
         if (reticle != null)
@@ -410,7 +410,7 @@ public class Human : MonoBehaviour
                     float distSqrd = distVec.sqrMagnitude;
                     if (distVec.sqrMagnitude < xDistSqrd && distSqrd < minDistSqrd)
                     {
-                        hitZombie = zombie;
+                        targetZombie = zombie;
                         minDistSqrd = distSqrd;
                     }
                 }
@@ -418,12 +418,12 @@ public class Human : MonoBehaviour
         }
 
         // Otherwise, find the most dangerous zombie.
-        if (hitZombie == null)
+        if (targetZombie == null)
         {
-            hitZombie = DefenseModeGlobals.Instance.FindMostDangerousZombie();
+            targetZombie = DefenseModeGlobals.Instance.FindMostDangerousZombie();
         }
 
-        return hitZombie;
+        return targetZombie;
     }
 
     public Weapon Weapon
@@ -594,8 +594,8 @@ public class Human : MonoBehaviour
         shotVector = shotVector.normalized;
         biped.Facing = shotVector;
 
-        float mojo = ((float)this.mojo) / 100.0f + 0.5f;
-        float deviationFactor = mojo * shotAccuracy;
+        float mojoFactor = this.mojo / 100.0f + 0.5f;
+        float deviationFactor = mojoFactor * shotAccuracy;
         shotVector.x = (shotVector.x + (deviationFactor * weapon.accuracy * ((UnityEngine.Random.value) - 0.5f)) + (UnityEngine.Random.value * weapon.burstShotSpread));
         shotVector.y = (shotVector.y + (deviationFactor * weapon.accuracy * ((UnityEngine.Random.value) - 0.5f)) + (UnityEngine.Random.value * weapon.burstShotSpread));
         shotVector.z = (shotVector.z + (deviationFactor * weapon.accuracy * ((UnityEngine.Random.value) - 0.5f)) + (UnityEngine.Random.value * weapon.burstShotSpread));

@@ -45,10 +45,10 @@ public class Molotov : MonoBehaviour
 
     public void SetTargetPoint(Vector3 targetPoint)
     {
-        Vector3 unitVectorToTarget = targetPoint - transform.position;
-        unitVectorToTarget.y = 0;
+        Vector3 toTarget = targetPoint - transform.position;
+        toTarget.y = 0;
 
-        float r = unitVectorToTarget.magnitude;
+        float r = toTarget.magnitude;
         float v = 6.0F;
 
         float powerAngle = -2*Mathf.PI;
@@ -57,13 +57,13 @@ public class Molotov : MonoBehaviour
         {
             float vSq = v * v;
             float v4 = v * v * v * v;
-            float gSq = -9.8F;
-            float gr = -9.8F * r;
+            float g = -9.8F;
+            float gr = g * r;
 
-            float numerator = vSq + Mathf.Sqrt(v4 - gSq * (gr * r));
+            float numerator = vSq + Mathf.Sqrt(v4 - g * (gr * r));
 
             float ang1 = Mathf.Atan(numerator / gr);
-            float ang2 = Mathf.Atan((vSq - Mathf.Sqrt(v4 - gSq * (gr * r))) / gr);
+            float ang2 = Mathf.Atan((vSq - Mathf.Sqrt(v4 - g * (gr * r))) / gr);
             powerAngle = (Mathf.Abs(ang1) > Mathf.Abs(ang2)) ? ang1 : ang2;
 
             if (Single.IsNaN(powerAngle))
@@ -78,7 +78,7 @@ public class Molotov : MonoBehaviour
 
         powerAngle *= Mathf.Rad2Deg;
 
-        Vector3 unitVector = unitVectorToTarget.normalized;
+        Vector3 unitVector = toTarget.normalized;
         Quaternion rot = Quaternion.AngleAxis(90, Vector3.up);
         Vector3 side = rot * unitVector;
         Quaternion rot2 = Quaternion.AngleAxis(powerAngle, side);
@@ -94,10 +94,10 @@ public class Molotov : MonoBehaviour
 
         foreach (Zombie zombie in DefenseModeGlobals.Instance.Zombies)
         {
-            Vector3 unitVector = zombie.transform.position - transform.position;
-            unitVector.y = 0;
+            Vector3 offset = zombie.transform.position - transform.position;
+            offset.y = 0;
 
-            if (unitVector.sqrMagnitude <= 25)
+            if (offset.sqrMagnitude <= 25)
             {
                 RaycastHit raycastHit = new RaycastHit();
 

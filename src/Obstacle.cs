@@ -209,26 +209,26 @@ public class Obstacle : MonoBehaviour
         Vector3 guiPlacement = placementPoint;
         guiPlacement.y = 0;
 
-        bool overPlacingObstacle = false;
+        bool isPlacementBlocked = false;
         if (!force)
         {
             if (Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.25f, DefenseModeGlobals.LayerMaskObstacle))
             {
-                overPlacingObstacle = true;
+                isPlacementBlocked = true;
             }
 
-            if (!overPlacingObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.6f, DefenseModeGlobals.LayerMaskVoid))
+            if (!isPlacementBlocked && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.6f, DefenseModeGlobals.LayerMaskVoid))
             {
-                overPlacingObstacle = true;
+                isPlacementBlocked = true;
             }
 
-            if (!overPlacingObstacle && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.51f, DefenseModeGlobals.LayerMaskHuman))
+            if (!isPlacementBlocked && Physics.CheckCapsule(new Vector3(placementPoint.x, 0, placementPoint.z), new Vector3(placementPoint.x, 20, placementPoint.z), 0.51f, DefenseModeGlobals.LayerMaskHuman))
             {
-                overPlacingObstacle = true;
+                isPlacementBlocked = true;
             }
         }
 
-        if (overPlacingObstacle)
+        if (isPlacementBlocked)
         {
             DefenseModeGlobals.Instance.ShowInvalidObstacleGUI(guiPlacement);
             if (meshRenderer != null)

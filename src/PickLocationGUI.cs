@@ -37,12 +37,12 @@ public class PickLocationGUI : MonoBehaviour
 
         // Check for environment that has been clicked.
         Ray inputRay = Camera.main.ScreenPointToRay(Input.mousePosition);
-        RaycastHit picker;
-        if (Physics.Raycast(inputRay, out picker, 1000.0f, 1 << 16))
+        RaycastHit hit;
+        if (Physics.Raycast(inputRay, out hit, 1000.0f, 1 << 16))
         {
-            if (picker.collider != null)
+            if (hit.collider != null)
             {
-                retval = picker.collider.gameObject.name;
+                retval = hit.collider.gameObject.name;
             }
         }
 
@@ -122,8 +122,8 @@ public class PickLocationGUI : MonoBehaviour
                 Vector3 dragDirection = new Vector3(1, 0, 0);
                 
                 // Figure out this frame's direction; rotation is from 0 to 360 degrees (speed will be applied later).
-                Quaternion rotationFilter = Quaternion.Euler(0, 0, 360 * rampFactor);
-                dragDirection = rotationFilter * dragDirection;
+                Quaternion rotation = Quaternion.Euler(0, 0, 360 * rampFactor);
+                dragDirection = rotation * dragDirection;
 
                 // Which way we're moving, faster during the middle of the animation
                 float speed = 500.0f * (0.5f - Mathf.Abs(rampFactor - 0.5f));
