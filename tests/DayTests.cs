@@ -1,7 +1,7 @@
 /*
- * Jobs 3, 5, 8, 9, 10 and 14 through the real start. Job 10 plays the README's twenty Easy nights
- * from a new game; the other saved games are written as the stand-in's PlayerPrefs file, in the
- * order of Globals.SaveGame.
+ * Through the real start: choosing a location, the Survived and Daylight screens, Victory and
+ * resuming. The Victory test plays the README's twenty Easy nights from a new game; the other
+ * saved games are written as the stand-in's PlayerPrefs file, in the order of Globals.SaveGame.
  */
 using System;
 using System.Collections.Generic;

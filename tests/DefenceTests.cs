@@ -1,5 +1,5 @@
 /*
- * Jobs 6, 7 and 11 through the real start: preparing the defences, defending with a bomb and a
+ * Through the real start: preparing the defences, defending with a bomb and a
  * molotov, and a defeat that drops the saved game; and rules the night rests on: one-shot
  * animations, the zombies' targets and a kill by fire.
  */

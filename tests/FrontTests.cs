@@ -1,5 +1,5 @@
 /*
- * Jobs 1, 2 and 4 through the real start: the splash into the New/Resume screen, a new game at
+ * Through the real start: the splash into the New/Resume screen, a new game at
  * each difficulty, and arming the survivors on the Equip screen.
  */
 using System.IO;

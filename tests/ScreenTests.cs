@@ -1,5 +1,5 @@
 /*
- * Jobs 12, 13 and 15 through the real start: help on the screens that have it, French text and
+ * Through the real start: help on the screens that have it, French text and
  * map, and the Escape and Menu keys.
  */
 using System;
