@@ -1,7 +1,7 @@
 /*
- * Through the real start: preparing the defences, defending with a bomb and a
- * molotov, and a defeat that drops the saved game; and rules the night rests on: one-shot
- * animations, the zombies' targets and a kill by fire.
+ * Through the real start: preparing the defences, defending with a bomb and a molotov, and a
+ * defeat that drops the saved game; and rules the night rests on: one-shot animations, the
+ * zombies' targets and a kill by fire.
  */
 using System;
 using System.IO;

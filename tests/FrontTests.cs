@@ -1,6 +1,6 @@
 /*
- * Through the real start: the splash into the New/Resume screen, a new game at
- * each difficulty, and arming the survivors on the Equip screen.
+ * Through the real start: the splash into the New/Resume screen, a new game at each difficulty,
+ * and arming the survivors on the Equip screen.
  */
 using System.IO;
 using System.Linq;

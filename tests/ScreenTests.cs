@@ -1,6 +1,6 @@
 /*
- * Through the real start: help on the screens that have it, French text and
- * map, and the Escape and Menu keys.
+ * Through the real start: help on the screens that have it, French text and map, and the Escape
+ * and Menu keys.
  */
 using System;
 using UnityEngine;
